@@ -489,7 +489,7 @@ namespace Model914.Diagnostics.Models
                     default:
                         newByte = newByte.ClearBit(0);
                         newByte = newByte.ClearBit(1); 
-                        if (FPGA.AutoNegotiateSetting == AutoNegotiateSettings.Enabled)
+                        if (FPGA.AutoNegotiateSetting == EthernetForceSetting.AutoNegEnabled)
                         {
                             switch (EthernetPhy1.EthernetForceSpeedSetting)
                             {
@@ -523,7 +523,7 @@ namespace Model914.Diagnostics.Models
                 FPGA.LinkSpeedSyncSetting = EthernetSpeedSyncSetting.Disabled;
                 newByte = newByte.ClearBit(0);
                 newByte = newByte.ClearBit(1);
-                if (FPGA.AutoNegotiateSetting == AutoNegotiateSettings.Enabled)
+                if (FPGA.AutoNegotiateSetting == EthernetForceSetting.AutoNegEnabled)
                 {
                     switch (EthernetPhy1.EthernetForceSpeedSetting)
                     {
@@ -551,7 +551,7 @@ namespace Model914.Diagnostics.Models
                 }
             }
 
-            if (FPGA.AutoNegotiateSetting == AutoNegotiateSettings.Enabled)
+            if (FPGA.AutoNegotiateSetting == EthernetForceSetting.AutoNegEnabled)
             {
                 newByte = newByte.SetBit(4);//bit4
             }
@@ -639,13 +639,13 @@ namespace Model914.Diagnostics.Models
             }
 
             //setting defaults
-            if (EthernetPhy1.Advertise1000BTHalf == DBBool.DBTrue) phyCtlByte = phyCtlByte.SetBit(7);
+            if (EthernetPhy1.Advertise1000BTHalf == AdvertiseSetting.Enabled) phyCtlByte = phyCtlByte.SetBit(7);
             else phyCtlByte = phyCtlByte.ClearBit(7);
 
-            if (EthernetPhy1.Advertise100BTHalf == DBBool.DBTrue) phyCtlByte = phyCtlByte.SetBit(6);
+            if (EthernetPhy1.Advertise100BTHalf == AdvertiseSetting.Enabled) phyCtlByte = phyCtlByte.SetBit(6);
             else phyCtlByte = phyCtlByte.ClearBit(6);
 
-            if (EthernetPhy1.Advertise10BTHalf == DBBool.DBTrue) phyCtlByte = phyCtlByte.SetBit(5);
+            if (EthernetPhy1.Advertise10BTHalf == AdvertiseSetting.Enabled) phyCtlByte = phyCtlByte.SetBit(5);
             else phyCtlByte = phyCtlByte.ClearBit(5);
 
             //setting user controls
@@ -655,13 +655,13 @@ namespace Model914.Diagnostics.Models
             if (EthernetPhy1.PhyMSPreference == EthernetMSPreference.Master) phyCtlByte = phyCtlByte.SetBit(3);
             else phyCtlByte = phyCtlByte.ClearBit(3);
 
-            if (EthernetPhy1.Advertise1000BTFull == DBBool.DBTrue) phyCtlByte = phyCtlByte.SetBit(2);
+            if (EthernetPhy1.Advertise1000BTFull == AdvertiseSetting.Enabled) phyCtlByte = phyCtlByte.SetBit(2);
             else phyCtlByte = phyCtlByte.ClearBit(2);
 
-            if (EthernetPhy1.Advertise100BTFull == DBBool.DBTrue) phyCtlByte = phyCtlByte.SetBit(1);
+            if (EthernetPhy1.Advertise100BTFull == AdvertiseSetting.Enabled) phyCtlByte = phyCtlByte.SetBit(1);
             else phyCtlByte = phyCtlByte.ClearBit(1);
 
-            if (EthernetPhy1.Advertise10BTFull == DBBool.DBTrue) phyCtlByte = phyCtlByte.SetBit(0);
+            if (EthernetPhy1.Advertise10BTFull == AdvertiseSetting.Enabled) phyCtlByte = phyCtlByte.SetBit(0);
             else phyCtlByte = phyCtlByte.ClearBit(0);
 
             DateTime doutTime = DateTime.Now.AddSeconds(10);
@@ -1481,25 +1481,25 @@ namespace Model914.Diagnostics.Models
         {
             if (FPGA.IsConsole)
             {
-                FPGA.Config_pin2 = EEPROM.CON_LED_HEADER_PIN2_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin3 = EEPROM.CON_LED_HEADER_PIN3_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin4 = EEPROM.CON_LED_HEADER_PIN4_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin5 = EEPROM.CON_LED_HEADER_PIN5_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin6 = EEPROM.CON_LED_HEADER_PIN6_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin7 = EEPROM.CON_LED_HEADER_PIN7_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin8 = EEPROM.CON_LED_HEADER_PIN8_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin9 = EEPROM.CON_LED_HEADER_PIN9_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
+                FPGA.Config_pin2 = EEPROM.CON_LED_HEADER_PIN2_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin3 = EEPROM.CON_LED_HEADER_PIN3_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin4 = EEPROM.CON_LED_HEADER_PIN4_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin5 = EEPROM.CON_LED_HEADER_PIN5_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin6 = EEPROM.CON_LED_HEADER_PIN6_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin7 = EEPROM.CON_LED_HEADER_PIN7_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin8 = EEPROM.CON_LED_HEADER_PIN8_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin9 = EEPROM.CON_LED_HEADER_PIN9_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
             }
             else
             {
-                FPGA.Config_pin2 = EEPROM.LP_REM_LED_HEADER_PIN2_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin3 = EEPROM.LP_REM_LED_HEADER_PIN3_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin4 = EEPROM.LP_REM_LED_HEADER_PIN4_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin5 = EEPROM.LP_REM_LED_HEADER_PIN5_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin6 = EEPROM.LP_REM_LED_HEADER_PIN6_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin7 = EEPROM.LP_REM_LED_HEADER_PIN7_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin8 = EEPROM.LP_REM_LED_HEADER_PIN8_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
-                FPGA.Config_pin9 = EEPROM.LP_REM_LED_HEADER_PIN9_DIR ? LEDHeaderPinDirection.OUT : LEDHeaderPinDirection.IN;
+                FPGA.Config_pin2 = EEPROM.LP_REM_LED_HEADER_PIN2_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin3 = EEPROM.LP_REM_LED_HEADER_PIN3_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin4 = EEPROM.LP_REM_LED_HEADER_PIN4_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin5 = EEPROM.LP_REM_LED_HEADER_PIN5_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin6 = EEPROM.LP_REM_LED_HEADER_PIN6_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin7 = EEPROM.LP_REM_LED_HEADER_PIN7_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin8 = EEPROM.LP_REM_LED_HEADER_PIN8_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
+                FPGA.Config_pin9 = EEPROM.LP_REM_LED_HEADER_PIN9_DIR ? LEDHeaderPinDirection.Output : LEDHeaderPinDirection.Input;
             }
 
             FPGA.ConfigCardMode = FPGA.IsConsole ? CardMode.Console : CardMode.Remote;

@@ -1360,7 +1360,7 @@ namespace Model914.Diagnostics.Models
                     ? fosStatusWrite.ClearBit( 1 )
                     : fosStatusWrite.SetBit( 1 ); // clears manual to enable mode decoder
                 //clears fiber B to commit to fiber A if in manual mode, otherwise this has no effect since mode decoder defines fiber path
-                fosStatusWrite = FOSFiberConfig == FOSFiberStatus.FiberB
+                fosStatusWrite = FOSFiberConfig == FOSFiberStatus.Fib_B
                     ? fosStatusWrite.ClearBit( 2 )
                     : fosStatusWrite.SetBit( 2 );
 

@@ -98,7 +98,7 @@ namespace Model914.Diagnostics.Models
             set { _protocolOldPCBA = value; OnPropertyChanged("ProtocolOldPCBA"); }
         }
 
-        private SerialTermStatus _termination = SerialTermStatus.Enable;
+        private SerialTermStatus _termination = SerialTermStatus.Enabled;
         /// <summary>
         /// Selected serial termination.  Values from Utilities.SerialTermStatus
         /// </summary>
@@ -233,7 +233,7 @@ namespace Model914.Diagnostics.Models
                 //Set termination if it's not 232 or TTL
                 if ((Protocol != SerialProtocolSelections.RS232) && (Protocol != SerialProtocolSelections.TTL))
                 {
-                    if (Termination == SerialTermStatus.Enable)
+                    if (Termination == SerialTermStatus.Enabled)
                         i2cByte = i2cByte.SetBit(2);
                     else
                         i2cByte = i2cByte.ClearBit(2);
@@ -266,7 +266,7 @@ namespace Model914.Diagnostics.Models
 
                 if (ProtocolOldPCBA != OldSerialProtocolSelections.RS232)
                 {
-                    if (Termination == SerialTermStatus.Enable)
+                    if (Termination == SerialTermStatus.Enabled)
                         i2cByte = i2cByte.SetBit(2);
                     else
                         i2cByte = i2cByte.ClearBit(2);

@@ -332,7 +332,7 @@ namespace Model914.Diagnostics.Models
                 serialParams[(byte)CFG_REGS.CFG] = CFG_PROTOCOL[(byte)Protocol];
 
                 // Set Termination based on Protocol and desired termination setting
-                if (Protocol != DXSerialProtocolSelections.TTL && Protocol !=DXSerialProtocolSelections.Disabled)
+                if (Protocol != DXSerialProtocolSelections.TTL && Protocol !=DXSerialProtocolSelections.DSABL)
                 {
                     if (Termination == SerialTermStatus.Disabled)
                     {

@@ -1627,7 +1627,7 @@ namespace Model914.Diagnostics.Models
 
 		public void RestoreConfigSettingsToCurrent()
 		{
-			ConfigCardMode = IsConsole ? CardMode.CONSOLE : CardMode.REMOTE;
+			ConfigCardMode = IsConsole ? CardMode.Console : CardMode.Remote;
 		}
 
 		private double ScaleAnalogValue(double adCounts, double scaleFactor, int numDecimals)
@@ -1646,7 +1646,7 @@ namespace Model914.Diagnostics.Models
 			bool success = true;
 			byte remoteByte = 1;
             byte[] rawData = new byte[100];
-			if (!IsFarCard) remoteByte = (byte) (ConfigCardMode == CardMode.CONSOLE ? 0x01 : 0xFE);//CONSOLE=1,REMOTE=254
+			if (!IsFarCard) remoteByte = (byte) (ConfigCardMode == CardMode.Console ? 0x01 : 0xFE);//CONSOLE=1,REMOTE=254
 
 
 			byte[] cardConfigToSet = new byte[]
@@ -1699,7 +1699,7 @@ namespace Model914.Diagnostics.Models
 
 			if (IsDXLEDPanelModeAllowed)
 			{
-				if (DXLEDPanelConfig == DXLEDPanelModeStatus.OFF)
+				if (DXLEDPanelConfig == DXLEDPanelModeStatus.Default)
 				{
 					lockDXLEDOutputPanelMode = (byte)0x00;
 				}

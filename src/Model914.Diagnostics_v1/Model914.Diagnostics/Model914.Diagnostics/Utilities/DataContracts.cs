@@ -344,7 +344,9 @@ namespace Model914.Diagnostics.Utilities
         [Description("SFP Temperature")]
         SFPTemp = 5,
         [Description("SFP Rx Power")]
-        SFPRxPwr = 6
+        SFPRxPwr = 6,
+        [Description("None")]
+        None = 7
     }
 
     public enum DXFarCardMode
