@@ -1,0 +1,90 @@
+// Stand-in for the Model 914 card's serial diagnostic console (the card is a device these machines
+// lack). Run under socat as a pseudo-terminal (start-card.sh), it reads the console commands from
+// stdin and answers on stdout, keeping 256 bytes of memory for each I2C address (zero at start):
+//   v AA SS NNNN            read NNNN bytes of device AA from register SS
+//   w AA MM VV SS           write byte VV to register SS of device AA
+//   x AA NN SS b1,...,bn.   write NN bytes to device AA from register SS
+// All numbers are hex. A good command is echoed, then answered with COMMAND SUCCESSFUL (for a read,
+// the bytes on the next line) and the Model914> prompt; FOCAL_DIAGNOSTICS_START is ignored.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace CardConsole
+{
+    public static class CardConsole
+    {
+        private const string Unlock = "FOCAL_DIAGNOSTICS_START";
+        private const string Prompt = "Model914>";
+
+        // When the first device/register is written, the card copies the value to the second one.
+        private static readonly Dictionary<(int, int), (int, int)> Copies = new Dictionary<(int, int), (int, int)>
+        {
+        };
+
+        private static readonly byte[][] Memory = Enumerable.Range(0, 256).Select(i => new byte[256]).ToArray();
+
+        public static void Main()
+        {
+            var input = Console.OpenStandardInput();
+            var output = Console.OpenStandardOutput();
+            var line = new StringBuilder();
+            int b;
+            while ((b = input.ReadByte()) >= 0)
+            {
+                if (b == '\r')
+                    continue;
+                if (b != '\n')
+                {
+                    line.Append((char)b);
+                    continue;
+                }
+                var command = line.ToString().Replace(Unlock, "").Trim();
+                line.Clear();
+                if (command.Length == 0)
+                    continue;
+                var reply = Encoding.ASCII.GetBytes(command + "\r\n" + Answer(command) + Prompt);
+                output.Write(reply, 0, reply.Length);
+                output.Flush();
+            }
+        }
+
+        private static string Answer(string command)
+        {
+            try
+            {
+                var parts = command.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                var values = parts.Skip(1).Take(parts[0] == "x" ? 3 : 4).Select(p => Convert.ToInt32(p.TrimEnd('.'), 16)).ToArray();
+                switch (parts[0])
+                {
+                    case "v" when parts.Length == 4:
+                        var bytes = Enumerable.Range(0, values[2]).Select(i => Memory[values[0]][(values[1] + i) & 0xFF].ToString("X2"));
+                        return "COMMAND SUCCESSFUL\r\n" + string.Join(" ", bytes) + "\r\n";
+                    case "w" when parts.Length == 5:
+                        Write(values[0], values[3], (byte)values[2]);
+                        return "COMMAND SUCCESSFUL\r\n";
+                    case "x" when parts.Length == 5 && parts[4].EndsWith("."):
+                        var data = parts[4].TrimEnd('.').Split(',').Select(p => Convert.ToByte(p, 16)).ToArray();
+                        if (data.Length != values[1])
+                            break;
+                        for (int i = 0; i < data.Length; i++)
+                            Write(values[0], values[2] + i, data[i]);
+                        return "COMMAND SUCCESSFUL\r\n";
+                }
+            }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is OverflowException || e is ArgumentException)
+            {
+            }
+            return "ERROR\r\n";
+        }
+
+        private static void Write(int device, int register, byte value)
+        {
+            Memory[device][register & 0xFF] = value;
+            if (Copies.TryGetValue((device, register & 0xFF), out var copy))
+                Memory[copy.Item1][copy.Item2] = value;
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+
+namespace Model914.Diagnostics.Tests
+{
+    // Starts the card stand-in with stubs/CardConsole/start-card.sh on a fresh serial port path.
+    public sealed class CardStandIn : IDisposable
+    {
+        private readonly Process _process;
+
+        public CardStandIn()
+        {
+            PortName = Path.Combine(Path.GetTempPath(), "model914-card-" + Guid.NewGuid().ToString("N"));
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "CardConsole", "start-card.sh")))
+                dir = Path.GetDirectoryName(dir);
+            _process = Process.Start(new ProcessStartInfo("bash", Path.Combine(dir, "stubs", "CardConsole", "start-card.sh") + " " + PortName));
+            var deadline = DateTime.Now.AddSeconds(120);
+            while (!File.Exists(PortName) && DateTime.Now < deadline && !_process.HasExited)
+                Thread.Sleep(100);
+            Thread.Sleep(1000);
+        }
+
+        public string PortName { get; }
+
+        public void Dispose()
+        {
+            _process.Kill(true);
+            _process.WaitForExit();
+        }
+    }
+}
