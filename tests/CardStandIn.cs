@@ -25,6 +25,18 @@ namespace Model914.Diagnostics.Tests
 
         public string PortName { get; }
 
+        // Puts bytes into the card's memory through its console protocol, 32 bytes a block write.
+        public static void Load(Model914.Diagnostics.Models.CommController comms, int device, int start, byte[] bytes)
+        {
+            for (int i = 0; i < bytes.Length; i += 32)
+            {
+                var block = new byte[Math.Min(32, bytes.Length - i)];
+                Array.Copy(bytes, i, block, 0, block.Length);
+                if (!comms.I2CBlockWrite(device, block.Length, start + i, block))
+                    throw new InvalidOperationException("block write to " + device.ToString("X2") + " failed");
+            }
+        }
+
         public void Dispose()
         {
             _process.Kill(true);

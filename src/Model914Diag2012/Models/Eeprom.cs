@@ -1647,7 +1647,10 @@ namespace Model914.Diagnostics.Models
             
             // Assign data if read successfully.
             if ( success )
+            {
                 this[E7] = newData;
+                _firstRead = false;
+            }
 
             return success;
         }

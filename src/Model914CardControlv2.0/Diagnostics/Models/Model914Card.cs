@@ -701,11 +701,11 @@ namespace Model914.Diagnostics
 
         public void StartDataRefresh(bool forceAllData)
         {
-            _dataRefreshStartWaitHandle.Set();
             IsAutoDataRefreshEnabled = true;
             dataPaused = false;
             forceRefresh = forceAllData;
             stopPending = false;
+            _dataRefreshStartWaitHandle.Set();
         }
 
         public void StopDataRefresh()
