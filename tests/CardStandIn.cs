@@ -37,6 +37,31 @@ namespace Model914.Diagnostics.Tests
             }
         }
 
+        // Starts the refresh, waits for that many completed refreshes (or a failure), and stops it.
+        // The refresh thread pauses itself in the handler, so that no pass runs on after the stop.
+        public static bool Refresh(Model914.Diagnostics.Model914Card card, int refreshes = 1)
+        {
+            var done = new System.Threading.ManualResetEventSlim();
+            var completed = false;
+            card.DataRefreshComplete += (sender, e) => { if (--refreshes == 0) { completed = true; card.PauseDataRefresh(); done.Set(); } };
+            card.DataRefreshFail += (sender, e) => { card.PauseDataRefresh(); done.Set(); };
+            card.StartDataRefresh(true);
+            done.Wait(TimeSpan.FromSeconds(120));
+            card.StopDataRefresh();
+            return completed;
+        }
+
+        // Stops a running refresh once its current pass has ended.
+        public static void StopWhenIdle(Model914.Diagnostics.Model914Card card)
+        {
+            var idle = new System.Threading.ManualResetEventSlim();
+            EventHandler pause = (sender, e) => { card.PauseDataRefresh(); idle.Set(); };
+            card.DataRefreshComplete += pause;
+            card.DataRefreshFail += pause;
+            idle.Wait(TimeSpan.FromSeconds(60));
+            card.StopDataRefresh();
+        }
+
         public void Dispose()
         {
             _process.Kill(true);

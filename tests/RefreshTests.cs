@@ -9,18 +9,6 @@ namespace Model914.Diagnostics.Tests
 {
     public class RefreshTests
     {
-        private static bool RunOneRefresh(Model914Card card, int refreshes = 1)
-        {
-            var completed = new ManualResetEventSlim();
-            var failed = new ManualResetEventSlim();
-            card.DataRefreshComplete += (sender, e) => { if (--refreshes == 0) completed.Set(); };
-            card.DataRefreshFail += (sender, e) => failed.Set();
-            card.StartDataRefresh(true);
-            WaitHandle.WaitAny(new[] { completed.WaitHandle, failed.WaitHandle }, TimeSpan.FromSeconds(120));
-            card.StopDataRefresh();
-            return completed.IsSet;
-        }
-
         [Fact]
         public void RefreshDecodesBothCardsAndDetectsExpansionCards()
         {
@@ -48,7 +36,7 @@ namespace Model914.Diagnostics.Tests
 
                 card.NearCardDiagnostics.IsEthernetInfoOpen = true;
 
-                Assert.True(RunOneRefresh(card, 2)); // the first refresh, then the periodic pass
+                Assert.True(CardStandIn.Refresh(card, 2)); // the first refresh, then the periodic pass
 
                 var near = card.NearCardDiagnostics;
                 var far = card.FarCardDiagnostics;
@@ -74,7 +62,7 @@ namespace Model914.Diagnostics.Tests
         {
             var card = new Model914Card("/nonexistent/model914-port");
 
-            Assert.False(RunOneRefresh(card));
+            Assert.False(CardStandIn.Refresh(card));
             Assert.Equal("Near Card I2C Error: Failed to read EEPROM 7 at address 0x41.", card.NearCardDiagnostics.NotificationText);
         }
     }

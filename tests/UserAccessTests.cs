@@ -55,7 +55,7 @@ namespace Model914.Diagnostics.Tests
                 Assert.False(card.I2CReadSuccess);
                 Assert.False(card.dataPaused);
                 Assert.True(card.IsAutoDataRefreshEnabled);
-                card.StopDataRefresh();
+                CardStandIn.StopWhenIdle(card);
             }
         }
     }
