@@ -1031,7 +1031,7 @@ namespace Model914.Diagnostics
         {
             PauseDataRefresh();
             I2CActionInProgress = true;
-            int lineWidth = ActiveFormat.Description().Contains("720") ? 80 : 120;
+            int lineWidth = AdvActiveFormat.Description().Contains("720") ? 80 : 120;
             int channel;
 
             if (IsAdvVidCh1)
