@@ -22,6 +22,10 @@ namespace CardConsole
         // When the first device/register is written, the card copies the value to the second one.
         private static readonly Dictionary<(int, int), (int, int)> Copies = new Dictionary<(int, int), (int, int)>
         {
+            { (0x40, 0x08), (0x42, 15) },  // console PHY settings -> FPGA0 status (ApplyPhyConfig)
+            { (0x40, 0x09), (0x42, 29) },  // remote PHY settings
+            { (0x40, 0x0D), (0x42, 30) },  // remote advanced Ethernet settings (ApplyForceConfig)
+            { (0x43, 0x82), (0x60, 1) },   // far card configuration latch (FPGA ApplyConfigurationSettings)
         };
 
         private static readonly byte[][] Memory = Enumerable.Range(0, 256).Select(i => new byte[256]).ToArray();
