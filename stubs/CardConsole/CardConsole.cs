@@ -19,14 +19,45 @@ namespace CardConsole
         private const string Unlock = "FOCAL_DIAGNOSTICS_START";
         private const string Prompt = "Model914>";
 
-        // When the first device/register is written, the card copies the value to the second one.
-        private static readonly Dictionary<(int, int), (int, int)> Copies = new Dictionary<(int, int), (int, int)>
+        // When a device/register is written, the card copies the value to these devices/registers.
+        private static readonly Dictionary<(int, int), List<(int, int)>> Copies = BuildCopies();
+
+        private static Dictionary<(int, int), List<(int, int)>> BuildCopies()
         {
-            { (0x40, 0x08), (0x42, 15) },  // console PHY settings -> FPGA0 status (ApplyPhyConfig)
-            { (0x40, 0x09), (0x42, 29) },  // remote PHY settings
-            { (0x40, 0x0D), (0x42, 30) },  // remote advanced Ethernet settings (ApplyForceConfig)
-            { (0x43, 0x82), (0x60, 1) },   // far card configuration latch (FPGA ApplyConfigurationSettings)
-        };
+            var copies = new Dictionary<(int, int), List<(int, int)>>();
+            void Copy(int device, int register, int toDevice, int toRegister)
+            {
+                if (!copies.TryGetValue((device, register), out var targets))
+                    copies[(device, register)] = targets = new List<(int, int)>();
+                targets.Add((toDevice, toRegister));
+            }
+
+            Copy(0x40, 0x08, 0x42, 15);   // console PHY settings -> FPGA0 status (ApplyPhyConfig)
+            Copy(0x40, 0x09, 0x42, 29);   // remote PHY settings
+            Copy(0x40, 0x0D, 0x42, 30);   // remote advanced Ethernet settings (ApplyForceConfig)
+            Copy(0x43, 0x82, 0x60, 1);    // far card configuration latch (FPGA ApplyConfigurationSettings)
+
+            // DX cards in the LS slots: settings are written at the slot's near address and shown
+            // in the near and far status pages.
+            int[] consoleChannels = { 0x10, 0x18, 0x20, 0x82, 0x8A, 0x92 };
+            for (int slot = 0x46; slot <= 0x49; slot++)
+            {
+                foreach (var status in new[] { slot, slot + 0x20 })
+                {
+                    Copy(slot, 0xC1, status, 0x09);   // console/remote
+                    Copy(slot, 0xF8, status, 0xB8);   // LED output panel mode
+                    for (int ch = 0; ch < 6; ch++)
+                    {
+                        for (int i = 0; i < 4; i++)
+                        {
+                            Copy(slot, 0xC8 + 8 * ch + i, status, consoleChannels[ch] + i);     // console serial channel
+                            Copy(slot, 0xCC + 8 * ch + i, status, consoleChannels[ch] + 4 + i); // remote serial channel
+                        }
+                    }
+                }
+            }
+            return copies;
+        }
 
         private static readonly byte[][] Memory = Enumerable.Range(0, 256).Select(i => new byte[256]).ToArray();
 
@@ -87,8 +118,9 @@ namespace CardConsole
         private static void Write(int device, int register, byte value)
         {
             Memory[device][register & 0xFF] = value;
-            if (Copies.TryGetValue((device, register & 0xFF), out var copy))
-                Memory[copy.Item1][copy.Item2] = value;
+            if (Copies.TryGetValue((device, register & 0xFF), out var targets))
+                foreach (var target in targets)
+                    Memory[target.Item1][target.Item2] = value;
         }
     }
 }
