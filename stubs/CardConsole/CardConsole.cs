@@ -56,6 +56,22 @@ namespace CardConsole
                     }
                 }
             }
+
+            // VDX and EX cards in the expansion slots: settings are written at slot + 1 and shown in the
+            // status page of the near (slot) or far (slot + 0x20) card.
+            foreach (var slot in new[] { 0x4A, 0x4C, 0x4E, 0x50 })
+            {
+                for (int i = 0; i < 3; i++)
+                {
+                    Copy(slot + 1, 0x02 + i, slot, 0x09 + i);          // card configuration
+                    Copy(slot + 1, 0x08 + i, slot + 0x20, 0x09 + i);
+                }
+                for (int i = 0; i < 12; i++)
+                {
+                    Copy(slot + 1, 0x10 + i, slot, 0x84 + i);          // serial channels / copper ports
+                    Copy(slot + 1, 0x20 + i, slot + 0x20, 0x84 + i);
+                }
+            }
             return copies;
         }
 
