@@ -1,0 +1,82 @@
+using System.Text;
+using Model914.Diagnostics.Models;
+using Model914.Diagnostics.Utilities;
+using Xunit;
+
+namespace Model914.Diagnostics.Tests
+{
+    public class EXExpansionTests
+    {
+        private static byte[] Read(CommController comms, int device, int register, int count)
+        {
+            Assert.True(comms.I2CRead(device, register, count, out var data));
+            return data;
+        }
+
+        [Fact]
+        public void EXCardInASlotDecodesItsPageAndAppliesItsSettings()
+        {
+            using (var standIn = new CardStandIn())
+            {
+                var card = new Model914Card(standIn.PortName);
+                var comms = card.MyCommController;
+                CardStandIn.Load(comms, 0x4A, 1, new byte[] { 0x16, 0xB2 });               // EX, FPGA revision B2
+                CardStandIn.Load(comms, 0x4A, 5, new byte[] { 0x11, 0x21 });               // Rev 5, 50 FPGA; PHY 2 LED on, channel 1, console
+                CardStandIn.Load(comms, 0x4A, 9, new byte[] { 0x10, 0x03 });               // dual expansion; 439 mV
+                CardStandIn.Load(comms, 0x4A, 0x24, new byte[] { 0x34, 0x12 });            // CU1 Tx fill level
+                CardStandIn.Load(comms, 0x4A, 0x64, new byte[] { 0x04, 0x00, 0x80, 0x01 }); // CU1 PHY: link up, 100BT half and full
+                CardStandIn.Load(comms, 0x4A, 0xC0, Encoding.ASCII.GetBytes("EX-SERIAL-000001"));
+                CardStandIn.Load(comms, 0x4B, 6, new byte[] { 0xAB, 0x55 });               // unlocked; packet counter control
+                Assert.True(CardStandIn.Refresh(card));
+
+                var ex = Assert.IsType<EXExpansion>(card.NearCardDiagnostics.ExpSlot1);
+                var fpga = ex.EXFpga;
+                Assert.Equal("Expansion MS_1: EX - Console", ex.DisplayName);
+                Assert.Equal("Exp 1- EX", fpga.DisplayName);
+                Assert.Equal("EX-SERIAL-000001", fpga.SerialNumber);
+                Assert.Equal(ExPcbaRevision.Rev5, fpga.HWRevision);
+                Assert.Equal(ExFpgaChip.FPGA_50, fpga.ChipVersion);
+                Assert.False(fpga.PHY1Led);
+                Assert.True(fpga.PHY2Led);
+                Assert.True(fpga.IsDualExpansion);
+                Assert.Equal(0x1234, fpga.TxFillLevelCU1);
+                Assert.True(fpga.LinkUpCU1);
+                Assert.True(fpga.Is100BTFullCapableCU1 && fpga.Is100BTHalfCapableCU1);
+                Assert.True(fpga.IsEXUnlocked);
+                Assert.Equal(CardMode.Console, fpga.ConfigCardMode); // restored on the first refresh
+                Assert.Equal(3, fpga.TempDriverVoltage);
+
+                fpga.ConfigCardMode = CardMode.Remote;
+                fpga.ExpansionInterfaceMode = ExpIntfMode.Dual;
+                fpga.SetConfigurationCommand.Execute(null);
+                Assert.Equal(new byte[] { 0x1F, 0x03, 0x00, 0x01 }, Read(comms, 0x4B, 2, 4));
+                Assert.Equal(new byte[] { 0x1F, 0x03, 0x00 }, Read(comms, 0x4A, 9, 3));
+                fpga.RestoreCurrentSettingsCommand.Execute(null);
+                Assert.Equal(CardMode.Console, fpga.ConfigCardMode);
+
+                // Console CU1: advertise bits are written inverted, read back from the status page.
+                fpga.SetEthernet1ConfigBitCommand.Execute("0");
+                Assert.Equal(new byte[] { 0x01, 0x00 }, Read(comms, 0x4B, 0x10, 2));
+                Assert.Equal(0x01, Read(comms, 0x4A, 0x84, 1)[0]);
+                fpga.ClearEthernet1ConfigBitCommand.Execute("0");
+                Assert.Equal(0x00, Read(comms, 0x4B, 0x10, 1)[0]);
+                fpga.SetEthernet2ConfigBitCommand.Execute("8");
+                Assert.Equal(new byte[] { 0x00, 0x01 }, Read(comms, 0x4B, 0x13, 2));
+                fpga.ClearEthernet2ConfigBitCommand.Execute("8");
+                Assert.Equal(0x00, Read(comms, 0x4B, 0x14, 1)[0]);
+
+                fpga.ApplyEthCu1ConfigsCommand.Execute(null);
+                Assert.Equal(0x01, Read(comms, 0x4B, 0x0E, 1)[0]); // CU1 write trigger
+                Assert.Equal(Read(comms, 0x4B, 0x10, 2), Read(comms, 0x4A, 0x84, 2));
+
+                fpga.ResetPacketCountersCommand.Execute(null);
+                Assert.Equal(0x00, Read(comms, 0x4B, 7, 1)[0]);
+                fpga.SetEXLockCommand.Execute(null);
+                Assert.Equal(0x00, Read(comms, 0x4B, 6, 1)[0]);
+                fpga.SetEXUnlockCommand.Execute(null);
+                Assert.Equal(0xAB, Read(comms, 0x4B, 6, 1)[0]);
+                comms.SerialPort.Close();
+            }
+        }
+    }
+}
