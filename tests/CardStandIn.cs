@@ -37,6 +37,13 @@ namespace Model914.Diagnostics.Tests
             }
         }
 
+        // Reads registers back from the card's memory.
+        public static byte[] Read(Model914.Diagnostics.Models.CommController comms, int device, int register, int count)
+        {
+            Xunit.Assert.True(comms.I2CRead(device, register, count, out var data));
+            return data;
+        }
+
         // Starts the refresh, waits for that many completed refreshes (or a failure), and stops it.
         // The refresh thread pauses itself in the handler, so that no pass runs on after the stop.
         public static bool Refresh(Model914.Diagnostics.Model914Card card, int refreshes = 1)

@@ -6,12 +6,6 @@ namespace Model914.Diagnostics.Tests
 {
     public class ChannelSettingsTests
     {
-        private static byte[] Read(Models.CommController comms, int device, int register, int count)
-        {
-            Assert.True(comms.I2CRead(device, register, count, out var data));
-            return data;
-        }
-
         [Fact]
         public void LsChannelAndSerialChannelSettings()
         {
@@ -29,25 +23,25 @@ namespace Model914.Diagnostics.Tests
                 near.EEPROM.TempCONCH2LSType = LSChannelType.AX;
                 near.EEPROM.TempCONCH3LSType = LSChannelType.DX;
                 Assert.True(near.EEPROM.ApplyLSConfigurationSettings());
-                Assert.Equal(new byte[] { 0x05, 0x05 }, Read(comms, 0x40, 0x0E, 2));
+                Assert.Equal(new byte[] { 0x05, 0x05 }, CardStandIn.Read(comms, 0x40, 0x0E, 2));
                 near.EEPROM.RestoreCurrentLSSettingsCommand.Execute(null);
                 Assert.Equal(LSChannelType.AX, near.EEPROM.TempCONCH1LSType);
                 Assert.Equal(LSChannelType.DX, near.EEPROM.TempCONCH2LSType);
 
                 // Console, Rev C+: programmable RS485 with termination and its timeout in 0.2692 ms steps.
-                near.Ch1SerialControl.Protocol = SerialProtocolSelections.RS485_p;
+                near.Ch1SerialControl.Protocol = DXSerialProtocolSelections.RS485_p;
                 near.Ch1SerialControl.SerialTimeout = 100;
                 near.Ch1SerialControl.ApplySerialParamsCommand.Execute(null);
-                Assert.Equal(new byte[] { 0x94, 0x73, 0x01 }, Read(comms, 0x40, 16, 3));
-                near.Ch2SerialControl.Protocol = SerialProtocolSelections.TTL;
+                Assert.Equal(new byte[] { 0x94, 0x73, 0x01 }, CardStandIn.Read(comms, 0x40, 16, 3));
+                near.Ch2SerialControl.Protocol = DXSerialProtocolSelections.TTL;
                 Assert.True(near.Ch2SerialControl.UpdateSerialParams());
-                Assert.Equal(0xD2, Read(comms, 0x40, 19, 1)[0]);
+                Assert.Equal(0xD2, CardStandIn.Read(comms, 0x40, 19, 1)[0]);
 
                 // Remote, older PCBA: the old protocol list, remote registers.
                 var far = card.FarCardDiagnostics;
                 far.Ch2SerialControl.ProtocolOldPCBA = OldSerialProtocolSelections.RS422;
                 Assert.True(far.Ch2SerialControl.UpdateSerialParams());
-                Assert.Equal(0x16, Read(comms, 0x40, 35, 1)[0]);
+                Assert.Equal(0x16, CardStandIn.Read(comms, 0x40, 35, 1)[0]);
                 comms.SerialPort.Close();
             }
         }
@@ -69,31 +63,31 @@ namespace Model914.Diagnostics.Tests
                 Assert.Equal(new[] { "SD-SDI", "HD-SDI", "3G-SDI" }, gen.MyGenModes.Select(m => m.Name));
 
                 gen.VideoGenMode = gen.MyGenModes.Single(m => m.Name == "3G-SDI");
-                Assert.Equal(0x86, Read(comms, 0x43, 8, 1)[0]);
+                Assert.Equal(0x86, CardStandIn.Read(comms, 0x43, 8, 1)[0]);
                 gen.RefreshGeneratorStatus();
                 Assert.Equal(VideoModes.SDI3G, gen.CurVideoMode);
                 gen.VideoGenFrequency = gen.MyGenFrequency.Single(f => f.Name == "2.97/1.001 Gb/s");
                 gen.RefreshGeneratorStatus();
                 gen.VideoGenFormat = gen.MyGenFormats.Single(f => f.Name == "1080p 59.94 Hz");
                 gen.VideoGenPattern = gen.MyGenPatterns.Single(p => p.Name == "Focal Logo");
-                Assert.Equal(0xA6, Read(comms, 0x43, 8, 1)[0]);
-                Assert.Equal(0x03, Read(comms, 0x43, 16, 1)[0]);
-                Assert.Equal(new byte[] { 0xA0, 0x01 }, Read(comms, 0x43, 42, 2));
+                Assert.Equal(0xA6, CardStandIn.Read(comms, 0x43, 8, 1)[0]);
+                Assert.Equal(0x03, CardStandIn.Read(comms, 0x43, 16, 1)[0]);
+                Assert.Equal(new byte[] { 0xA0, 0x01 }, CardStandIn.Read(comms, 0x43, 42, 2));
 
                 gen.EnabledVideoGeneration.Execute(null);
                 Assert.True(gen.VideoGenEnabled);
-                Assert.Equal(0xA7, Read(comms, 0x43, 8, 1)[0]);
+                Assert.Equal(0xA7, CardStandIn.Read(comms, 0x43, 8, 1)[0]);
                 gen.RefreshGeneratorStatus();
                 Assert.Equal(VideoFrequencies._2_97oddGbs, gen.CurVideoFreq);
                 Assert.Equal(VideoFormats._1080p59_94, gen.CurVideoFormat);
                 Assert.Equal(VideoPatterns.FocalLogo, gen.CurVideoPattern);
                 gen.DisabledVideoGeneration.Execute(null);
                 Assert.False(gen.VideoGenEnabled);
-                Assert.Equal(0xA6, Read(comms, 0x43, 8, 1)[0]);
+                Assert.Equal(0xA6, CardStandIn.Read(comms, 0x43, 8, 1)[0]);
 
                 gen.SaveAsDefaultCommand.Execute(null);
-                Assert.Equal(new byte[] { 0xA1, 0x13 }, Read(comms, 0x40, 2, 2));
-                Assert.Equal(new byte[] { 0xA0, 0x01 }, Read(comms, 0x40, 10, 2));
+                Assert.Equal(new byte[] { 0xA1, 0x13 }, CardStandIn.Read(comms, 0x40, 2, 2));
+                Assert.Equal(new byte[] { 0xA0, 0x01 }, CardStandIn.Read(comms, 0x40, 10, 2));
                 comms.SerialPort.Close();
             }
         }

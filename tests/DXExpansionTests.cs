@@ -7,12 +7,6 @@ namespace Model914.Diagnostics.Tests
 {
     public class DXExpansionTests
     {
-        private static byte[] Read(CommController comms, int device, int register, int count)
-        {
-            Assert.True(comms.I2CRead(device, register, count, out var data));
-            return data;
-        }
-
         [Fact]
         public void DXCardInAnLsSlotDecodesItsPageAndAppliesItsSettings()
         {
@@ -45,32 +39,32 @@ namespace Model914.Diagnostics.Tests
                 ch1.Pinout = Pinout485.OPT_B;
                 ch1.SerialTimeout = 100;
                 Assert.True(ch1.UpdateSerialParams());
-                Assert.Equal(new byte[] { 0x6F, 0x76, 0x01, 0x02 }, Read(comms, 0x46, 0xC8, 4));
-                Assert.Equal(new byte[] { 0x6F, 0x76, 0x01, 0x02 }, Read(comms, 0x46, 0x10, 4));
+                Assert.Equal(new byte[] { 0x6F, 0x76, 0x01, 0x02 }, CardStandIn.Read(comms, 0x46, 0xC8, 4));
+                Assert.Equal(new byte[] { 0x6F, 0x76, 0x01, 0x02 }, CardStandIn.Read(comms, 0x46, 0x10, 4));
 
                 fpga.ConfigCardMode = CardMode.Remote;
                 fpga.SetConfigurationCommand.Execute(null);
-                Assert.Equal(new byte[] { 0x01, 0xFE }, Read(comms, 0x46, 0xC0, 2));
-                Assert.Equal(0xFE, Read(comms, 0x46, 0x09, 1)[0]);
+                Assert.Equal(new byte[] { 0x01, 0xFE }, CardStandIn.Read(comms, 0x46, 0xC0, 2));
+                Assert.Equal(0xFE, CardStandIn.Read(comms, 0x46, 0x09, 1)[0]);
 
                 // Now a remote card: channel 2 RS232 goes to the remote registers.
                 var ch2 = fpga.Ch2SerialControl;
                 ch2.Protocol = DXSerialProtocolSelections.RS232;
                 ch2.Termination = SerialTermStatus.Disabled;
                 ch2.ApplySerialParamsCommand.Execute(null);
-                Assert.Equal(new byte[] { 0x48, 0x00, 0x00, 0x00 }, Read(comms, 0x46, 0x1C, 4));
+                Assert.Equal(new byte[] { 0x48, 0x00, 0x00, 0x00 }, CardStandIn.Read(comms, 0x46, 0x1C, 4));
 
                 fpga.RestoreCurrentSettingsCommand.Execute(null);
                 Assert.Equal(CardMode.Console, fpga.ConfigCardMode);
 
                 fpga.DXLEDPanelConfig = DXLEDPanelModeStatus.Panel;
                 fpga.SetDXPanelConfigurationCommand.Execute(null);
-                Assert.Equal(new byte[] { 0x01 }, Read(comms, 0x46, 0xB8, 1));
+                Assert.Equal(new byte[] { 0x01 }, CardStandIn.Read(comms, 0x46, 0xB8, 1));
 
                 fpga.SetDXLockCommand.Execute(null);
-                Assert.Equal(0x00, Read(comms, 0x46, 0xC5, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x46, 0xC5, 1)[0]);
                 fpga.SetDXUnlockCommand.Execute(null);
-                Assert.Equal(0xAB, Read(comms, 0x46, 0xC5, 1)[0]);
+                Assert.Equal(0xAB, CardStandIn.Read(comms, 0x46, 0xC5, 1)[0]);
                 comms.SerialPort.Close();
             }
         }

@@ -7,12 +7,6 @@ namespace Model914.Diagnostics.Tests
 {
     public class EXExpansionTests
     {
-        private static byte[] Read(CommController comms, int device, int register, int count)
-        {
-            Assert.True(comms.I2CRead(device, register, count, out var data));
-            return data;
-        }
-
         [Fact]
         public void EXCardInASlotDecodesItsPageAndAppliesItsSettings()
         {
@@ -49,32 +43,32 @@ namespace Model914.Diagnostics.Tests
                 fpga.ConfigCardMode = CardMode.Remote;
                 fpga.ExpansionInterfaceMode = ExpIntfMode.Dual;
                 fpga.SetConfigurationCommand.Execute(null);
-                Assert.Equal(new byte[] { 0x1F, 0x03, 0x00, 0x01 }, Read(comms, 0x4B, 2, 4));
-                Assert.Equal(new byte[] { 0x1F, 0x03, 0x00 }, Read(comms, 0x4A, 9, 3));
+                Assert.Equal(new byte[] { 0x1F, 0x03, 0x00, 0x01 }, CardStandIn.Read(comms, 0x4B, 2, 4));
+                Assert.Equal(new byte[] { 0x1F, 0x03, 0x00 }, CardStandIn.Read(comms, 0x4A, 9, 3));
                 fpga.RestoreCurrentSettingsCommand.Execute(null);
                 Assert.Equal(CardMode.Console, fpga.ConfigCardMode);
 
                 // Console CU1: advertise bits are written inverted, read back from the status page.
                 fpga.SetEthernet1ConfigBitCommand.Execute("0");
-                Assert.Equal(new byte[] { 0x01, 0x00 }, Read(comms, 0x4B, 0x10, 2));
-                Assert.Equal(0x01, Read(comms, 0x4A, 0x84, 1)[0]);
+                Assert.Equal(new byte[] { 0x01, 0x00 }, CardStandIn.Read(comms, 0x4B, 0x10, 2));
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x4A, 0x84, 1)[0]);
                 fpga.ClearEthernet1ConfigBitCommand.Execute("0");
-                Assert.Equal(0x00, Read(comms, 0x4B, 0x10, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x4B, 0x10, 1)[0]);
                 fpga.SetEthernet2ConfigBitCommand.Execute("8");
-                Assert.Equal(new byte[] { 0x00, 0x01 }, Read(comms, 0x4B, 0x13, 2));
+                Assert.Equal(new byte[] { 0x00, 0x01 }, CardStandIn.Read(comms, 0x4B, 0x13, 2));
                 fpga.ClearEthernet2ConfigBitCommand.Execute("8");
-                Assert.Equal(0x00, Read(comms, 0x4B, 0x14, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x4B, 0x14, 1)[0]);
 
                 fpga.ApplyEthCu1ConfigsCommand.Execute(null);
-                Assert.Equal(0x01, Read(comms, 0x4B, 0x0E, 1)[0]); // CU1 write trigger
-                Assert.Equal(Read(comms, 0x4B, 0x10, 2), Read(comms, 0x4A, 0x84, 2));
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x4B, 0x0E, 1)[0]); // CU1 write trigger
+                Assert.Equal(CardStandIn.Read(comms, 0x4B, 0x10, 2), CardStandIn.Read(comms, 0x4A, 0x84, 2));
 
                 fpga.ResetPacketCountersCommand.Execute(null);
-                Assert.Equal(0x00, Read(comms, 0x4B, 7, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x4B, 7, 1)[0]);
                 fpga.SetEXLockCommand.Execute(null);
-                Assert.Equal(0x00, Read(comms, 0x4B, 6, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x4B, 6, 1)[0]);
                 fpga.SetEXUnlockCommand.Execute(null);
-                Assert.Equal(0xAB, Read(comms, 0x4B, 6, 1)[0]);
+                Assert.Equal(0xAB, CardStandIn.Read(comms, 0x4B, 6, 1)[0]);
                 comms.SerialPort.Close();
             }
         }

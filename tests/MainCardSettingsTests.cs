@@ -5,12 +5,6 @@ namespace Model914.Diagnostics.Tests
 {
     public class MainCardSettingsTests
     {
-        private static byte Read(Models.CommController comms, int device, int register)
-        {
-            Assert.True(comms.I2CRead(device, register, 1, out var data));
-            return data[0];
-        }
-
         [Fact]
         public void EthernetAndLedHeaderCommandsWriteTheConsoleOrRemoteRegisters()
         {
@@ -29,21 +23,21 @@ namespace Model914.Diagnostics.Tests
                 Assert.False(far.FPGA.IsConsole);
 
                 near.SetPhySettingCommand.Execute("5");
-                Assert.Equal(0x60, Read(comms, 0x40, 8));
+                Assert.Equal(0x60, CardStandIn.Read(comms, 0x40, 8, 1)[0]);
                 near.ClearPhySettingCommand.Execute("6");
-                Assert.Equal(0x00, Read(comms, 0x40, 8));
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x40, 8, 1)[0]);
                 near.SetLEDHeaderPinOutputCommand.Execute("1");
-                Assert.Equal(0x07, Read(comms, 0x40, 10));
+                Assert.Equal(0x07, CardStandIn.Read(comms, 0x40, 10, 1)[0]);
                 near.SetLEDHeaderPinInputCommand.Execute("0");
-                Assert.Equal(0x04, Read(comms, 0x40, 10));
+                Assert.Equal(0x04, CardStandIn.Read(comms, 0x40, 10, 1)[0]);
                 near.TurnOnLinkFaultPassThroughCommand.Execute(null);
-                Assert.Equal(0x24, Read(comms, 0x40, 12));
+                Assert.Equal(0x24, CardStandIn.Read(comms, 0x40, 12, 1)[0]);
                 near.TurnOnSpeedSyncCommand.Execute(null);
-                Assert.Equal(0x23, Read(comms, 0x40, 12));
+                Assert.Equal(0x23, CardStandIn.Read(comms, 0x40, 12, 1)[0]);
                 near.TurnOnTradeHDforGbE.Execute(null);
-                Assert.Equal(0x28, Read(comms, 0x40, 12));
+                Assert.Equal(0x28, CardStandIn.Read(comms, 0x40, 12, 1)[0]);
                 near.TurnOffTradeHDforGbE.Execute(null);
-                Assert.Equal(0x20, Read(comms, 0x40, 12));
+                Assert.Equal(0x20, CardStandIn.Read(comms, 0x40, 12, 1)[0]);
 
                 // Console: the PHY settings go to EEPROM6 register 8 and are read back from FPGA0 register 15.
                 near.EthernetPhy1.Advertise1000BTHalf = AdvertiseSetting.Disabled;
@@ -52,18 +46,18 @@ namespace Model914.Diagnostics.Tests
                 near.EthernetPhy1.Advertise1000BTFull = AdvertiseSetting.Disabled;
                 near.EthernetPhy1.PhyMSPreference = EthernetMSPreference.Master;
                 Assert.True(near.ApplyPhyConfig());
-                Assert.Equal(0x0B, Read(comms, 0x40, 8));
+                Assert.Equal(0x0B, CardStandIn.Read(comms, 0x40, 8, 1)[0]);
                 // Remote far card: register 9, read back from FPGA0 register 29.
                 far.EthernetPhy1.Advertise10BTFull = AdvertiseSetting.Disabled;
                 Assert.True(far.ApplyPhyConfig());
-                Assert.Equal(0x66, Read(comms, 0x40, 9)); // 1000BT half is off by default
+                Assert.Equal(0x66, CardStandIn.Read(comms, 0x40, 9, 1)[0]); // 1000BT half is off by default
 
                 // Forcing (auto negotiation setting enabled): the advanced settings byte gets bit 4,
                 // and the forced speed (10 Mbit by default) clears bits 6 and 5.
                 Assert.True(near.ApplyForceConfig());
-                Assert.Equal(0x10, Read(comms, 0x40, 12));
+                Assert.Equal(0x10, CardStandIn.Read(comms, 0x40, 12, 1)[0]);
                 Assert.True(far.ApplyForceConfig());
-                Assert.Equal(0x10, Read(comms, 0x40, 13));
+                Assert.Equal(0x10, CardStandIn.Read(comms, 0x40, 13, 1)[0]);
                 comms.SerialPort.Close();
             }
         }
@@ -86,31 +80,31 @@ namespace Model914.Diagnostics.Tests
                 fpga.ConfigVid1IO = VideoIOStatus.Input;
                 fpga.ConfigSquelchAdj = SquelchAdjStatus.Enabled;
                 fpga.SetConfigurationCommand.Execute(null);
-                Assert.Equal(0x07, Read(comms, 0x40, 0x0A));
-                Assert.Equal(0x01, Read(comms, 0x40, 0x19));
-                Assert.Equal(0x42, Read(comms, 0x40, 0x01));
+                Assert.Equal(0x07, CardStandIn.Read(comms, 0x40, 0x0A, 1)[0]);
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x40, 0x19, 1)[0]);
+                Assert.Equal(0x42, CardStandIn.Read(comms, 0x40, 0x01, 1)[0]);
 
                 var farFpga = card.FarCardDiagnostics.FPGA;
                 farFpga.ConfigCardMode = CardMode.Remote;
                 farFpga.SetConfigurationCommand.Execute(null);
-                Assert.Equal(0x01, Read(comms, 0x43, 0x82));
-                Assert.Equal(0x01, Read(comms, 0x43, 0x83));
-                Assert.Equal(0x01, Read(comms, 0x60, 0x01));
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x43, 0x82, 1)[0]);
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x43, 0x83, 1)[0]);
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x60, 0x01, 1)[0]);
 
                 fpga.FOSModeConfig = FOSModeStatus.Manual;
                 fpga.FOSFiberConfig = FOSFiberStatus.Fib_A;
                 fpga.SetFOSConfigurationCommand.Execute(null);
-                Assert.Equal(0x05, Read(comms, 0x40, 0x19));
+                Assert.Equal(0x05, CardStandIn.Read(comms, 0x40, 0x19, 1)[0]);
 
                 fpga.VidErrThreshSettingCh1 = 0x1234;
                 fpga.ApplyVidConfigCommand.Execute(null);
-                Assert.Equal(0x34, Read(comms, 0x40, 0x40));
-                Assert.Equal(0x12, Read(comms, 0x40, 0x41));
+                Assert.Equal(0x34, CardStandIn.Read(comms, 0x40, 0x40, 1)[0]);
+                Assert.Equal(0x12, CardStandIn.Read(comms, 0x40, 0x41, 1)[0]);
 
                 fpga.SetHDEUnlockCommand.Execute(null);
-                Assert.Equal(0xAB, Read(comms, 0x43, 0x06));
+                Assert.Equal(0xAB, CardStandIn.Read(comms, 0x43, 0x06, 1)[0]);
                 fpga.SetHDELockCommand.Execute(null);
-                Assert.Equal(0x00, Read(comms, 0x43, 0x06));
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x43, 0x06, 1)[0]);
                 comms.SerialPort.Close();
             }
         }

@@ -7,12 +7,6 @@ namespace Model914.Diagnostics.Tests
 {
     public class VDXExpansionTests
     {
-        private static byte[] Read(CommController comms, int device, int register, int count)
-        {
-            Assert.True(comms.I2CRead(device, register, count, out var data));
-            return data;
-        }
-
         [Fact]
         public void VDXCardInASlotDecodesItsPageAndAppliesItsSettings()
         {
@@ -45,25 +39,25 @@ namespace Model914.Diagnostics.Tests
 
                 fpga.ConfigVid1IO = VideoIOStatus.Input;
                 fpga.SetConfigurationCommand.Execute(null);
-                Assert.Equal(new byte[] { 0x0E, 0x05, 0x01, 0x01 }, Read(comms, 0x4D, 2, 4));
-                Assert.Equal(new byte[] { 0x0E, 0x05, 0x01 }, Read(comms, 0x4C, 9, 3));
+                Assert.Equal(new byte[] { 0x0E, 0x05, 0x01, 0x01 }, CardStandIn.Read(comms, 0x4D, 2, 4));
+                Assert.Equal(new byte[] { 0x0E, 0x05, 0x01 }, CardStandIn.Read(comms, 0x4C, 9, 3));
                 fpga.RestoreCurrentSettingsCommand.Execute(null);
                 Assert.Equal(VideoIOStatus.Output, fpga.ConfigVid1IO);
 
                 var ch1 = fpga.Ch1SerialControl;
-                ch1.Protocol = SerialProtocolSelections.RS422;
+                ch1.Protocol = DXSerialProtocolSelections.RS422;
                 ch1.Termination = SerialTermStatus.Enabled;
                 Assert.True(ch1.UpdateSerialParams());
-                Assert.Equal(0x96, Read(comms, 0x4D, 0x10, 1)[0]);
-                Assert.Equal(0x96, Read(comms, 0x4C, 0x84, 1)[0]);
-                Assert.Equal(0x01, Read(comms, 0x4D, 0x0E, 1)[0]); // channel 1 shutdown protection restored
+                Assert.Equal(0x96, CardStandIn.Read(comms, 0x4D, 0x10, 1)[0]);
+                Assert.Equal(0x96, CardStandIn.Read(comms, 0x4C, 0x84, 1)[0]);
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x4D, 0x0E, 1)[0]); // channel 1 shutdown protection restored
 
                 fpga.ResetPacketCountersCommand.Execute(null);
-                Assert.Equal(0x00, Read(comms, 0x4D, 7, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x4D, 7, 1)[0]);
                 fpga.SetVDXLockCommand.Execute(null);
-                Assert.Equal(0x00, Read(comms, 0x4D, 6, 1)[0]);
+                Assert.Equal(0x00, CardStandIn.Read(comms, 0x4D, 6, 1)[0]);
                 fpga.SetVDXUnlockCommand.Execute(null);
-                Assert.Equal(0xAB, Read(comms, 0x4D, 6, 1)[0]);
+                Assert.Equal(0xAB, CardStandIn.Read(comms, 0x4D, 6, 1)[0]);
                 comms.SerialPort.Close();
             }
         }

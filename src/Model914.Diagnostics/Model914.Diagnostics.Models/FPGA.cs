@@ -462,7 +462,7 @@ namespace Model914.Diagnostics.Models
 
         [Category( "Ethernet Info" )]
         [DisplayName("Master/Slave Status")]
-        public MasterSlaveStatus MSStatus
+        public EthernetMSSetting MSStatus
         {
             get
             {
@@ -479,16 +479,16 @@ namespace Model914.Diagnostics.Models
 
 
                 if ( !_rawData[F0][offset].BitIsSet( 4 ) )
-                    return MasterSlaveStatus.Auto;
+                    return EthernetMSSetting.Auto;
 
                 else
-                    return MasterSlaveStatus.Manual;
+                    return EthernetMSSetting.Manual;
             }
         }
 
         [Category( "Ethernet Info" )]
         [DisplayName("Master/Slave Preference")]
-        public MasterSlavePreference MSPreference
+        public EthernetMSPreference MSPreference
         {
             get
             {
@@ -504,10 +504,10 @@ namespace Model914.Diagnostics.Models
                     offset = IsConsole ? FPGA_REG_CON_ENET_SETTINGS : FPGA_REG_REM_ENET_SETTINGS;
 
                 if ( _rawData[F0][offset].BitIsSet( 3 ) )
-                    return MasterSlavePreference.Master;
+                    return EthernetMSPreference.Master;
 
                 else
-                    return MasterSlavePreference.Slave;
+                    return EthernetMSPreference.Slave;
             }
         }
 

@@ -46,7 +46,7 @@ namespace Model914.Diagnostics.Models
         CommController _myCommController;
         int _channel;
         Slots _slot;
-        SerialProtocolSelections _protocol;
+        DXSerialProtocolSelections _protocol;
         OldSerialProtocolSelections _protocolOldPCBA;
         SerialTermStatus _termination;
         double _serialTimeout = 1000;//in ms. 
@@ -120,7 +120,7 @@ namespace Model914.Diagnostics.Models
                 OnPropertyChanged("Slot");
             }
         }
-        public SerialProtocolSelections Protocol
+        public DXSerialProtocolSelections Protocol
         {
             get
             {
@@ -284,23 +284,23 @@ namespace Model914.Diagnostics.Models
                 useTimeout = false;
                 switch (Protocol)
                 {
-                    case SerialProtocolSelections.RS422:
+                    case DXSerialProtocolSelections.RS422:
                         configWriteData = configWriteData.SetBit(1);
                         break;
 
-                    case SerialProtocolSelections.RS485_1ms:
+                    case DXSerialProtocolSelections.RS485_1ms:
                         configWriteData = configWriteData.SetBit(3).SetBit(5);
                         break;
 
-                    case SerialProtocolSelections.RS485_2us:
+                    case DXSerialProtocolSelections.RS485_2us:
                         configWriteData = configWriteData.SetBit(5);
                             break;
 
-                    case SerialProtocolSelections.RS485_p:
+                    case DXSerialProtocolSelections.RS485_p:
                         useTimeout = true;
                         break;
 
-                    case SerialProtocolSelections.TTL:                            
+                    case DXSerialProtocolSelections.TTL:                            
                             configWriteData = configWriteData.SetBit(1).SetBit(6);
                             break;
 
@@ -308,7 +308,7 @@ namespace Model914.Diagnostics.Models
                             configWriteData = configWriteData.SetBit(0);
                             break;
                     }
-                if (Protocol != SerialProtocolSelections.TTL && Protocol != SerialProtocolSelections.Off)
+                if (Protocol != DXSerialProtocolSelections.TTL && Protocol != DXSerialProtocolSelections.DSABL)
                 {
                     configWriteData = (Termination == SerialTermStatus.Enabled) ? configWriteData.SetBit(2) : configWriteData.ClearBit(2);
                 }

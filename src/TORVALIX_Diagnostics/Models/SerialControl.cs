@@ -78,11 +78,11 @@ namespace Model914.Diagnostics.Models
             set { _channel = value; OnPropertyChanged("Channel"); }
         }
 
-        private SerialProtocolSelections _protocol;
+        private DXSerialProtocolSelections _protocol;
         /// <summary>
-        /// Selected protocol for Rev C+ PCBA.  Values from Utilities.SerialProtocolSelections
+        /// Selected protocol for Rev C+ PCBA.  Values from Utilities.DXSerialProtocolSelections
         /// </summary>
-        public SerialProtocolSelections Protocol
+        public DXSerialProtocolSelections Protocol
         {
             get { return _protocol; }
             set { _protocol = value; OnPropertyChanged("Protocol"); }
@@ -208,20 +208,20 @@ namespace Model914.Diagnostics.Models
 
                 switch (Protocol)
                 {
-                    case SerialProtocolSelections.RS422:
+                    case DXSerialProtocolSelections.RS422:
                         i2cByte = i2cByte.SetBit(1);
                         break;
-                    case SerialProtocolSelections.RS485_1ms:
+                    case DXSerialProtocolSelections.RS485_1ms:
                         i2cByte = i2cByte.SetBit(3);
                         i2cByte = i2cByte.SetBit(5);
                         break;
-                    case SerialProtocolSelections.RS485_2us:
+                    case DXSerialProtocolSelections.RS485_2us:
                         i2cByte = i2cByte.SetBit(5);
                         break;
-                    case SerialProtocolSelections.RS485_p:
+                    case DXSerialProtocolSelections.RS485_p:
                         writeTimeout = true;
                         break;
-                    case SerialProtocolSelections.TTL:
+                    case DXSerialProtocolSelections.TTL:
                         i2cByte = i2cByte.SetBit(1);
                         i2cByte = i2cByte.SetBit(6);
                         break;
@@ -231,7 +231,7 @@ namespace Model914.Diagnostics.Models
                 }
 
                 //Set termination if it's not 232 or TTL
-                if ((Protocol != SerialProtocolSelections.RS232) && (Protocol != SerialProtocolSelections.TTL))
+                if ((Protocol != DXSerialProtocolSelections.RS232) && (Protocol != DXSerialProtocolSelections.TTL))
                 {
                     if (Termination == SerialTermStatus.Enabled)
                         i2cByte = i2cByte.SetBit(2);

@@ -172,24 +172,6 @@ namespace Model914.Diagnostics.Utilities
         DISABL
     }
 
-    public enum SerialProtocolSelections
-    {
-        [Description("RS232")]
-        RS232 = 0,
-        [Description("RS422")]
-        RS422 = 1,
-        [Description("RS485-1ms")]
-        RS485_1ms = 2,
-        [Description("RS485-2us")]
-        RS485_2us = 3,
-        [Description("RS485-Prog")]
-        RS485_p = 4,
-        [Description("TTL")]
-        TTL = 5,
-        [Description("Disabled")]
-        Off = 6
-    }
-
     public enum OldSerialProtocolSelections
     {
         [Description("RS232")]
@@ -282,22 +264,6 @@ namespace Model914.Diagnostics.Utilities
         Link100BT = 1,
         [Description("1000 Base T")]
         Link1000BT = 2
-    }
-
-    public enum MasterSlaveStatus
-    {
-        [Description("Automatic")]
-        Auto = 0,
-        [Description("Manual")]
-        Manual = 1
-    }
-
-    public enum MasterSlavePreference
-    {
-        [Description("Slave")]
-        Slave = 0,
-        [Description("Master")]
-        Master = 1
     }
 
     public enum Pinout485
