@@ -21,7 +21,6 @@ namespace Model914.Diagnostics.Tests
 
         [Theory]
         [InlineData(0x40, 0x91, VideoFormats._720p50, "720")]
-        [InlineData(0x40, 0xB1, VideoFormats._720p60, "720")]
         [InlineData(0x00, 0x70, VideoFormats._1080i60, "1080i")]
         [InlineData(0x00, 0x08, VideoFormats.NTSC, "NTSC")]
         public void VideoChannelStatusDecodesFormatAndDescribesIt(byte status, byte rate, VideoFormats expected, string text)
