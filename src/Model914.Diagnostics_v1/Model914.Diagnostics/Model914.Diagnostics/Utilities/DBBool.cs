@@ -28,30 +28,5 @@ namespace Model914.Diagnostics.Utilities
         {
             return x._value < 0;
         }
-
-        public static bool operator ==(DBBool x, DBBool y)
-        {
-            return x._value == y._value;
-        }
-
-        public static bool operator !=(DBBool x, DBBool y)
-        {
-            return x._value != y._value;
-        }
-
-        public override bool Equals(object obj)
-        {
-            return obj is DBBool && ((DBBool)obj)._value == _value;
-        }
-
-        public override int GetHashCode()
-        {
-            return _value;
-        }
-
-        public override string ToString()
-        {
-            return _value > 0 ? "DBTrue" : _value < 0 ? "DBFalse" : "UNKNOWN";
-        }
     }
 }
