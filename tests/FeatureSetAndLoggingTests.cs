@@ -34,9 +34,11 @@ namespace Model914.Diagnostics.Tests
         }
 
         [Fact]
-        public void EachRefreshLogsARowUnderTheHeaderOfANewFile()
+        public void EachRefreshLogsARowUnderTheHeaderOfTheChosenFile()
         {
-            var path = Path.Combine(Path.GetTempPath(), "model914-log-" + Guid.NewGuid().ToString("N") + ".csv");
+            var workingDirectory = Directory.GetCurrentDirectory();
+            var directory = Directory.CreateTempSubdirectory("model914-log-").FullName;
+            string path;
             using (var standIn = new CardStandIn())
             {
                 var card = new Model914Card(standIn.PortName);
@@ -46,19 +48,29 @@ namespace Model914.Diagnostics.Tests
                 CardStandIn.Load(comms, 0x61, 0, Encoding.ASCII.GetBytes("FAR-SERIAL-00002"));
                 CardStandIn.Load(comms, 0x38, 92, new byte[] { 0x20 });         // SFP internally calibrated
                 CardStandIn.Load(comms, 0x39, 96, new byte[] { 0x19, 0x80 });   // 25.5 C
+                CardStandIn.Load(comms, 0x42, 2, new byte[] { 0xA1 });          // FPGA revision A1
+                CardStandIn.Load(comms, 0x44, 1, new byte[] { 0x00, 0x04 });    // PHY: link up
 
-                card.SelectLogFile(); // the dialog's default name has no '\' path: not taken
-                Assert.False(card.ValidFile);
-                Assert.Equal("", card.FilePath);
+                Directory.SetCurrentDirectory(directory); // where the dialog's default file name lands
+                try
+                {
+                    card.SelectLogFile();
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(workingDirectory);
+                }
+                path = card.FilePath;
+                Assert.True(card.ValidFile);
+                Assert.True(card.NewFile);
+                Assert.Equal(directory, Path.GetDirectoryName(path));
 
-                card.FilePath = path;
-                card.NewFile = true;
                 card.IsDataLoggingEnabled = true;
                 Assert.True(CardStandIn.Refresh(card, 2));
             }
 
             var lines = File.ReadAllLines(path);
-            File.Delete(path);
+            Directory.Delete(directory, true);
             Assert.Equal("Near Card Info:,NEAR-SERIAL-0001,ASSEMBLY-NEAR-01," + new string('\0', 16) + "," + new string('\0', 16), lines[3]);
             Assert.StartsWith("Far Card Info:,FAR-SERIAL-00002,", lines[4]);
             Assert.Equal(",Serial Num", lines[7].Substring(0, 11));
@@ -68,8 +80,9 @@ namespace Model914.Diagnostics.Tests
                 var fields = row.Split(',');
                 Assert.Equal("NEAR-SERIAL-0001", fields[1]);
                 Assert.Equal("25.5", fields[6]);
-                Assert.Equal("FAR-SERIAL-00002", fields[12]);
+                Assert.Equal("FAR-SERIAL-00002", fields[15]);
             }
+            Assert.Equal("True", lines[9].Split(',')[14]); // near Ethernet Link, read by the periodic pass
         }
     }
 }

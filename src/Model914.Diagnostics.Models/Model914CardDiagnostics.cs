@@ -1228,7 +1228,7 @@ namespace Model914.Diagnostics.Models
 
                 if ((int.Parse(FPGA.FPGARevision, System.Globalization.NumberStyles.HexNumber) >= 0xA1) || (Convert.ToInt16(FPGA.FWNumber, 16) == 4))
                 {
-                    if (IsEthernetInfoOpen)
+                    if (IsEthernetInfoOpen || dataLogging)
                     {
                         if (!(EthernetPhy1.RefreshPHYREAD(IsFarCard)))
                         {

@@ -1,5 +1,6 @@
-// Stand-in for WPF's SaveFileDialog (WPF does not run here): it keeps the file name it was given,
-// says it on the console, answers true, and OpenFile creates that file.
+// Stand-in for WPF's SaveFileDialog (WPF does not run here): it takes the file name it was given,
+// as a full path the way the real dialog answers it, says it on the console, answers true,
+// and OpenFile creates that file.
 using System;
 using System.IO;
 
@@ -14,6 +15,7 @@ namespace Microsoft.Win32
 
         public bool? ShowDialog()
         {
+            FileName = Path.GetFullPath(FileName);
             Console.WriteLine("Save file: " + FileName);
             return true;
         }

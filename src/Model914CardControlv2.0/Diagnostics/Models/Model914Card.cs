@@ -1313,7 +1313,7 @@ namespace Model914.Diagnostics
 
         private bool Isfilepathexist(string filename)
         {
-            string[] s = filename.Split('\\');
+            string[] s = filename.Split(Path.DirectorySeparatorChar);
 
             if(s.Length > 1){ return true; }
 
