@@ -10,28 +10,43 @@ namespace Model914.Diagnostics.Tests
 {
     public class ProgramTests
     {
-        // Console input that presses Enter once the program has printed both cards after three passes.
-        private sealed class EnterAfterThreePasses : TextReader
+        // The program's console output. Once both cards are printed after the third pass it lets the
+        // console input press Enter, and holds the refresh thread there until the program has stopped,
+        // so that no pass runs on after the stop.
+        private sealed class ThreePassesOutput : StringWriter
         {
-            public override string ReadLine()
+            public readonly ManualResetEventSlim Printed = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Stopped = new ManualResetEventSlim();
+            private int _passes;
+
+            public override void WriteLine(string value)
             {
-                var deadline = DateTime.Now.AddSeconds(120);
-                while (DateTime.Now < deadline && Printed().Split("Far card: ").Length <= 3)
-                    Thread.Sleep(100);
-                return "";
+                base.WriteLine(value);
+                if (value.StartsWith("Far card: ") && ++_passes == 3)
+                {
+                    Printed.Set();
+                    Stopped.Wait(TimeSpan.FromSeconds(60));
+                }
             }
         }
 
-        private static StringWriter _output;
-
-        private static string Printed()
+        private sealed class EnterAfterPrinted : TextReader
         {
-            lock (Console.Out) return _output.ToString();
+            private readonly ThreePassesOutput _output;
+
+            public EnterAfterPrinted(ThreePassesOutput output) { _output = output; }
+
+            public override string ReadLine()
+            {
+                _output.Printed.Wait(TimeSpan.FromSeconds(120));
+                return "";
+            }
         }
 
         [Fact]
         public void EveryPassOfTheStartReadsBothCardsAgain()
         {
+            var output = new ThreePassesOutput();
             using (var standIn = new CardStandIn())
             {
                 var comms = new CommController(standIn.PortName);
@@ -44,9 +59,8 @@ namespace Model914.Diagnostics.Tests
 
                 var stdout = Console.Out;
                 var stdin = Console.In;
-                _output = new StringWriter();
-                Console.SetOut(_output);
-                Console.SetIn(new EnterAfterThreePasses());
+                Console.SetOut(output);
+                Console.SetIn(new EnterAfterPrinted(output));
                 try
                 {
                     Program.Main(new[] { standIn.PortName });
@@ -55,18 +69,19 @@ namespace Model914.Diagnostics.Tests
                 {
                     Console.SetOut(stdout);
                     Console.SetIn(stdin);
+                    output.Stopped.Set();
                 }
             }
 
-            var passes = Regex.Split(_output.ToString(), "^Far card: .*$", RegexOptions.Multiline);
-            Assert.True(passes.Length > 3);
+            var passes = Regex.Split(output.ToString(), "^Far card: .*$", RegexOptions.Multiline);
+            Assert.Equal(4, passes.Length);
             for (int pass = 1; pass < 3; pass++)
             {
                 Assert.Contains("Read: 42", passes[pass]);
                 Assert.Contains("Read: 62", passes[pass]);
                 Assert.Contains(", serial NEAR-SERIAL-0001, FPGA rev A1", passes[pass]);
             }
-            Assert.Contains(", serial FAR-SERIAL-00002, FPGA rev", _output.ToString());
+            Assert.Contains(", serial FAR-SERIAL-00002, FPGA rev", output.ToString());
         }
     }
 }
