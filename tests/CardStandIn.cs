@@ -69,6 +69,17 @@ namespace Model914.Diagnostics.Tests
             card.StopDataRefresh();
         }
 
+        // Runs the action and returns what it wrote to the console, where the message box stand-in shows its text.
+        public static string ConsoleOutput(Action action)
+        {
+            var output = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(output);
+            try { action(); }
+            finally { Console.SetOut(stdout); }
+            return output.ToString();
+        }
+
         public void Dispose()
         {
             _process.Kill(true);

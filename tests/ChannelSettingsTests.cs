@@ -1,4 +1,5 @@
 using System.Linq;
+using Model914.Diagnostics.Models;
 using Model914.Diagnostics.Utilities;
 using Xunit;
 
@@ -43,6 +44,10 @@ namespace Model914.Diagnostics.Tests
                 Assert.True(far.Ch2SerialControl.UpdateSerialParams());
                 Assert.Equal(0x16, CardStandIn.Read(comms, 0x40, 35, 1)[0]);
                 comms.SerialPort.Close();
+
+                // A board that can't be read: the settings are not applied, and the user is told.
+                var unplugged = new SerialControl(false, new CommController("/nonexistent/model914-port"), 1);
+                Assert.Contains("Error: Command Error!", CardStandIn.ConsoleOutput(() => unplugged.ApplySerialParamsCommand.Execute(null)));
             }
         }
 
@@ -88,6 +93,11 @@ namespace Model914.Diagnostics.Tests
                 gen.SaveAsDefaultCommand.Execute(null);
                 Assert.Equal(new byte[] { 0xA1, 0x13 }, CardStandIn.Read(comms, 0x40, 2, 2));
                 Assert.Equal(new byte[] { 0xA0, 0x01 }, CardStandIn.Read(comms, 0x40, 10, 2));
+
+                // The modes offered are the ones the card has enabled.
+                CardStandIn.Load(comms, 0x42, 9, new byte[] { 0x04 });         // channel 1: output, HD only
+                Assert.True(gen.UpdateGenerator("A0", DBBool.DBTrue, "01"));
+                Assert.Equal(new[] { "HD-SDI" }, gen.MyGenModes.Select(m => m.Name));
                 comms.SerialPort.Close();
             }
         }

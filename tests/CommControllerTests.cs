@@ -1,3 +1,4 @@
+using System;
 using Model914.Diagnostics.Models;
 using Xunit;
 
@@ -21,6 +22,21 @@ namespace Model914.Diagnostics.Tests
                 Assert.Equal(new byte[] { 0x00, 0xAB }, written);
                 Assert.Equal(new byte[] { 0x00, 0xC1, 0x02, 0xFF, 0x00 }, block);
             }
+        }
+
+        // A write that throws (the card has gone) must release the port, or every later call waits forever.
+        [Fact]
+        public void AWriteThatThrowsReleasesThePort()
+        {
+            CommController comms;
+            using (var card = new CardStandIn())
+            {
+                comms = new CommController(card.PortName);
+                Assert.True(comms.I2CWrite(0x41, 1, 0x05, 0xAB));
+            }
+
+            Assert.ThrowsAny<Exception>(() => comms.SerialWrite("FOCAL_DIAGNOSTICS_START"));
+            Assert.True(comms.SafeToClose);
         }
 
         [Fact]

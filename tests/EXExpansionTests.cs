@@ -63,6 +63,24 @@ namespace Model914.Diagnostics.Tests
                 Assert.Equal(0x01, CardStandIn.Read(comms, 0x4B, 0x0E, 1)[0]); // CU1 write trigger
                 Assert.Equal(CardStandIn.Read(comms, 0x4B, 0x10, 2), CardStandIn.Read(comms, 0x4A, 0x84, 2));
 
+                // The status page reads back what was written: every speed advertised but 10BT full
+                // (advertisement bit 0, read back from 0x66 bit 6 clear, 0x94 for CU2); not forced (0x63 bit 4).
+                CardStandIn.Load(comms, 0x4A, 0x63, new byte[] { 0x10, 0x04, 0x00, 0xA0, 0x01, 0x00, 0x03 });
+                CardStandIn.Load(comms, 0x4A, 0x91, new byte[] { 0x10, 0x00, 0x00, 0xA0, 0x01, 0x00, 0x03 });
+                fpga.CuPort1.Advertise10BTFull = AdvertiseSetting.Disabled;
+                fpga.CuPort2.Advertise10BTFull = AdvertiseSetting.Disabled;
+                Assert.True(fpga.ApplyEthForceCfg(fpga.CuPort1));
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x4B, 0x10, 1)[0]);
+                Assert.True(fpga.ApplyEthForceCfg(fpga.CuPort2));
+                Assert.Equal(0x01, CardStandIn.Read(comms, 0x4B, 0x13, 1)[0]);
+
+                // Only the force byte reads back otherwise: not verified, the user is told, and the second
+                // try writes the settings page again, not the status page.
+                CardStandIn.Load(comms, 0x4A, 0x63, new byte[] { 0x00 });
+                CardStandIn.Load(comms, 0x4A, 0x0E, new byte[] { 0x5A, 0x5A, 0x5A, 0x5A });
+                Assert.Contains("Error: Command Error!", CardStandIn.ConsoleOutput(() => fpga.ApplyEthCu1ConfigsCommand.Execute(null)));
+                Assert.Equal(new byte[] { 0x5A, 0x5A, 0x5A, 0x5A }, CardStandIn.Read(comms, 0x4A, 0x0E, 4));
+
                 fpga.ResetPacketCountersCommand.Execute(null);
                 Assert.Equal(0x00, CardStandIn.Read(comms, 0x4B, 7, 1)[0]);
                 fpga.SetEXLockCommand.Execute(null);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Text;
 using Model914.Diagnostics.Models;
 using Model914.Diagnostics.Utilities;
@@ -45,8 +47,11 @@ namespace Model914.Diagnostics.Tests
                 Assert.Equal(VideoIOStatus.Output, fpga.ConfigVid1IO);
 
                 var ch1 = fpga.Ch1SerialControl;
+                var changed = new List<string>();
+                ((INotifyPropertyChanged)ch1).PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
                 ch1.Protocol = DXSerialProtocolSelections.RS422;
                 ch1.Termination = SerialTermStatus.Enabled;
+                Assert.Equal(new[] { "Protocol", "Termination" }, changed);
                 Assert.True(ch1.UpdateSerialParams());
                 Assert.Equal(0x96, CardStandIn.Read(comms, 0x4D, 0x10, 1)[0]);
                 Assert.Equal(0x96, CardStandIn.Read(comms, 0x4C, 0x84, 1)[0]);

@@ -1323,6 +1323,7 @@ namespace Model914.Diagnostics.Models
                         MyCommController.I2CRead(gifarReg, 0x00, 255, out readBack);
                         if (readBack[1] == regMap) readBackIsGood = true;
                     }
+                    myWrite &= readBackIsGood;
                     
                     
 

@@ -2802,18 +2802,18 @@ namespace Model914.Diagnostics.Models
                         {
 						    byte[] temp_card_data = new byte[FullPageSize];
 						    byte[] temp_compare = new byte[2];
-						    card = (IsFarCard) ? 0x20 + (int)this.Slot : (int)this.Slot;
+						    int readCard = (IsFarCard) ? 0x20 + (int)this.Slot : (int)this.Slot;
                             fault = false;
                             for (; i < 3 && !fault; i++)
                             {
-							    fault = MyCommController.I2CRead(card, 0, FullPageSize, out temp_card_data);
+							    fault = MyCommController.I2CRead(readCard, 0, FullPageSize, out temp_card_data);
                             }
                             if (fault && temp_card_data != null)
 						    {
 							    temp_compare[0] = PopulateAutonegFromArray(CuPort,temp_card_data);
 							    temp_compare[1] = PopulateForceFromArray(CuPort,temp_card_data);
 							    isCardDataSame = true;
-							    if(temp_compare[0] != tx_data[0] && temp_compare[1] != tx_data[1])
+							    if(temp_compare[0] != tx_data[0] || temp_compare[1] != tx_data[1])
 							    {
 								    isCardDataSame = false;
 								    break;
@@ -3069,7 +3069,7 @@ namespace Model914.Diagnostics.Models
 			{
 				temp = arr[103].BitIsSet(0) ? temp.ClearBit(1) : temp.SetBit(1);
 				temp = arr[102].BitIsSet(5) ? temp.ClearBit(5) : temp.SetBit(5);
-				temp = arr[102].BitIsSet(6) ? temp.ClearBit(0) : temp.ClearBit(0);
+				temp = arr[102].BitIsSet(6) ? temp.ClearBit(0) : temp.SetBit(0);
 				temp = arr[102].BitIsSet(7) ? temp.ClearBit(6) : temp.SetBit(6);
 				temp = arr[105].BitIsSet(0) ? temp.ClearBit(7) : temp.SetBit(7);
 				temp = arr[105].BitIsSet(1) ? temp.ClearBit(2) : temp.SetBit(2);
@@ -3080,7 +3080,7 @@ namespace Model914.Diagnostics.Models
 			{
 				temp = arr[149].BitIsSet(0) ? temp.ClearBit(1) : temp.SetBit(1);
 				temp = arr[148].BitIsSet(5) ? temp.ClearBit(5) : temp.SetBit(5);
-				temp = arr[148].BitIsSet(6) ? temp.ClearBit(0) : temp.ClearBit(0);
+				temp = arr[148].BitIsSet(6) ? temp.ClearBit(0) : temp.SetBit(0);
 				temp = arr[148].BitIsSet(7) ? temp.ClearBit(6) : temp.SetBit(6);
 				temp = arr[151].BitIsSet(0) ? temp.ClearBit(7) : temp.SetBit(7);
 				temp = arr[151].BitIsSet(1) ? temp.ClearBit(2) : temp.SetBit(2);
@@ -3263,7 +3263,18 @@ namespace Model914.Diagnostics.Models
 				{
 					this._applyEthCu1ConfigsCommand = new RelayCommand(() =>
 					{
-						this.ApplyEthForceCfg(CuPort1);
+						try
+						{
+							if (!this.ApplyEthForceCfg(CuPort1))
+							{
+								MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+							}
+						}
+						catch (Exception)
+						{
+							MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+							this.FreeCursor();
+						}
 					});
 				}
 
@@ -3280,8 +3291,18 @@ namespace Model914.Diagnostics.Models
 				{
 					this._applyEthCu2ConfigsCommand = new RelayCommand(() =>
 					{
-						this.ApplyEthForceCfg(CuPort2);
-						
+						try
+						{
+							if (!this.ApplyEthForceCfg(CuPort2))
+							{
+								MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+							}
+						}
+						catch (Exception)
+						{
+							MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+							this.FreeCursor();
+						}
 					});
 				}
 

@@ -9,7 +9,7 @@ using Model914.Diagnostics.Utilities;
 
 namespace Model914.Diagnostics.Models
 {
-    public class VDXSerialControl
+    public class VDXSerialControl : INotifyPropertyChanged
     {
         const byte 
             //NEAR

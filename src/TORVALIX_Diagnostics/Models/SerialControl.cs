@@ -336,7 +336,8 @@ namespace Model914.Diagnostics.Models
                     _applySerialParamsCommand = new RelayCommand(() =>
                     {
                         SetCursorToWait();
-                        UpdateSerialParams();
+                        if (!UpdateSerialParams())
+                            MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         FreeCursor();
                     });
                 }

@@ -1766,7 +1766,7 @@ namespace Model914.Diagnostics
             char[] temp = Regex.Replace(toMap,
                     @"^\s+|\s+$",
                     match => match.Value.Replace(' ', Convert.ToChar(255)))
-                .ToCharArray();
+                .Take(lineWidth).ToArray();
 
             char[] myChar = Enumerable.Range(0, lineWidth).Select(i => Convert.ToChar(255)).ToArray();
 
@@ -1781,7 +1781,7 @@ namespace Model914.Diagnostics
             }
             else //center justified, padding should make this easier
             {
-                Array.Copy(temp, 0, myChar, (int)(Math.Ceiling((double)(myChar.Length / 2)) - Math.Ceiling((double)(temp.Length / 2))-1), temp.Length);
+                Array.Copy(temp, 0, myChar, Math.Max(0, (int)(Math.Ceiling((double)(myChar.Length / 2)) - Math.Ceiling((double)(temp.Length / 2))-1)), temp.Length);
             }
 
 
@@ -1793,7 +1793,7 @@ namespace Model914.Diagnostics
             char[] temp = toMap.ToCharArray();
             char[] myChar = Enumerable.Range(0, lineWidth).Select(i => Convert.ToChar(255)).ToArray();
             int charPointer = 0;
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < temp.Length && charPointer < lineWidth; i++)
             {
                 if (temp[i] == '\\')
                 {
@@ -1829,7 +1829,7 @@ namespace Model914.Diagnostics
             char[] myChar2 = Enumerable.Range(0, lineWidth).Select(i => Convert.ToChar(255)).ToArray();
             char[] myChar = Enumerable.Range(0, lineWidth).Select(i => Convert.ToChar(255)).ToArray();
             int charPointer = 0;
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < temp.Length && charPointer < lineWidth; i++)
             {
                 if (temp[i] == '\\')
                 {

@@ -284,8 +284,8 @@ namespace Model914.Diagnostics.Models
             }
 
             SafeToClose = false;
-            _serialPort.Write(toSend);
-            SafeToClose = true;
+            try { _serialPort.Write(toSend); }
+            finally { SafeToClose = true; }
             return true;
         }
         #endregion

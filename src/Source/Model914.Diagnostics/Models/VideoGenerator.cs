@@ -739,9 +739,12 @@ namespace Model914.Diagnostics.Models
             try
             {
                 if (IsConsole)
-                    temp.Add(new VideoMode("SD-SDI", 1));
-                temp.Add(new VideoMode("HD-SDI", (int)Utilities.VideoModes.HDSDI));
-                temp.Add(new VideoMode("3G-SDI", 2));   
+                    if (isSdEnabled)
+                        temp.Add(new VideoMode("SD-SDI", 1));
+                if (isHdEnabled)
+                    temp.Add(new VideoMode("HD-SDI", (int)Utilities.VideoModes.HDSDI));
+                if (is3GEnabled)
+                    temp.Add(new VideoMode("3G-SDI", 2));   
             }
             catch (Exception)
             {
