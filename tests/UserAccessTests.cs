@@ -11,7 +11,8 @@ namespace Model914.Diagnostics.Tests
         {
             using (var standIn = new CardStandIn())
             {
-                var card = new Model914Card(standIn.PortName);
+                // a pass every 10 s: the reads and writes below fall between two passes, not behind one that runs past their 1 s wait
+                var card = new Model914Card(standIn.PortName, 10000);
                 var refreshed = new ManualResetEventSlim();
                 card.DataRefreshComplete += (sender, e) => refreshed.Set();
                 card.DataRefreshFail += (sender, e) => { };
