@@ -1006,7 +1006,7 @@ namespace Model914.Diagnostics
                 if (textval[i] == Convert.ToChar(255))
                     textval[i] = Convert.ToChar(0);
                 else
-                    textval[i] = (char)(((int)textval[i]) | 128);
+                    textval[i] = (char)(textval[i] | 128);
             }
             byte[] array = CharArrayToByteArray(textval);
             MyCommController.I2CBlockWrite(vAddress, textval.Length, 0, array);
@@ -1016,7 +1016,7 @@ namespace Model914.Diagnostics
                 if (textval[i] == Convert.ToChar(255))
                     textval[i] = Convert.ToChar(0);
                 else
-                    textval[i] = (char)(((int)textval[i]) | 128);
+                    textval[i] = (char)(textval[i] | 128);
             }
             array = CharArrayToByteArray(textval);
             MyCommController.I2CBlockWrite(vAddress, textval.Length, 128, array);
@@ -1070,7 +1070,7 @@ namespace Model914.Diagnostics
                 if (textval[i] == Convert.ToChar(255))
                     textval[i] = Convert.ToChar(0);
                 else
-                    textval[i] = (char)(((int)textval[i]) | 128);
+                    textval[i] = (char)(textval[i] | 128);
             }
             byte[] array = CharArrayToByteArray(textval);
             MyCommController.I2CBlockWrite(vAddress, textval.Length, startPos, array);
@@ -2056,7 +2056,7 @@ namespace Model914.Diagnostics
                 if (textval[i] == Convert.ToChar(255))
                     textval[i] = Convert.ToChar(0);
                 else
-                    textval[i] = (char)(((int)textval[i]) | 128);
+                    textval[i] = (char)(textval[i] | 128);
             }
             byte[] array = CharArrayToByteArray(textval);
             res &= MyCommController.I2CBlockWrite(pointer, textval.Length, pointer2, array);
@@ -2079,7 +2079,7 @@ namespace Model914.Diagnostics
                 if (textval[i] == Convert.ToChar(255))
                     textval[i] = Convert.ToChar(0);
                 else
-                    textval[i] = (char)(((int)textval[i]) | 128);
+                    textval[i] = (char)(textval[i] | 128);
             }
             array = CharArrayToByteArray(textval);
             res &= MyCommController.I2CBlockWrite(colorPointer, textval.Length, pointer2, array);
@@ -2339,7 +2339,7 @@ namespace Model914.Diagnostics
                 if (temp[i] == Convert.ToChar(255))
                     temp[i] = Convert.ToChar(0);
                 else
-                    temp[i] = (char)(((int)temp[i]) | 128);
+                    temp[i] = (char)(temp[i] | 128);
             }
             byte[] array = CharArrayToByteArray(temp);
             MyCommController.I2CBlockWrite(colorPointer, temp.Length, pointer2, array);
@@ -2436,7 +2436,7 @@ namespace Model914.Diagnostics
                 if (temp[i] == Convert.ToChar(255))
                     temp[i] = Convert.ToChar(0);
                 else
-                    temp[i] = (char)(((int)temp[i]) | 128);
+                    temp[i] = (char)(temp[i] | 128);
             }
             byte[] array = CharArrayToByteArray(temp);
             MyCommController.I2CBlockWrite(pointer, temp.Length, pointer1, array);

@@ -1701,11 +1701,11 @@ namespace Model914.Diagnostics.Models
 			{
 				if (DXLEDPanelConfig == DXLEDPanelModeStatus.Default)
 				{
-					lockDXLEDOutputPanelMode = (byte)0x00;
+					lockDXLEDOutputPanelMode = 0x00;
 				}
 				else
 				{
-					lockDXLEDOutputPanelMode = (byte)0x01;
+					lockDXLEDOutputPanelMode = 0x01;
 
 				}
 			

@@ -2370,8 +2370,8 @@ namespace Model914.Diagnostics.Models
                 byte bits_SRS0 = _rawData[F0][FPGA_REG_UC_CAUSE_OF_LAST_RESET_SRS0];
                 byte bits_SRS1 = _rawData[F0][FPGA_REG_UC_CAUSE_OF_LAST_RESET_SRS1];
 
-                int srs0AsInt = (int)bits_SRS0;
-                int srs1AsInt = (int)bits_SRS1 << 8;
+                int srs0AsInt = bits_SRS0;
+                int srs1AsInt = bits_SRS1 << 8;
 
                 if (Enum.IsDefined(typeof(ResetCause), srs0AsInt))
                     return (ResetCause)srs0AsInt;

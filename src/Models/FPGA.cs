@@ -1155,7 +1155,7 @@ namespace Model914.Diagnostics.Models
             int index = (int)FPGA1Index.Secondary;
             int reg = isFarCard ? 0x9C : 0x1C;
             bool myData = true;
-            var phyAddress = (Byte)((Byte)31 & phyAddr | (Byte)0x20);
+            var phyAddress = (Byte)(31 & phyAddr | 0x20);
             var dataBytesArray = BitConverter.GetBytes(data);
 
             
@@ -1216,7 +1216,7 @@ namespace Model914.Diagnostics.Models
                         {
                             MyCommController.Delay(3000);
 
-                            tries = (Byte) 0x00;
+                            tries = 0x00;
 
                             var readBack = new Byte[FullPageSize];
                             myWrite = myWrite & MyCommController.I2CRead( FPGA1Index.Near.ToInt(), 0x00, FullPageSize, out readBack );

@@ -281,7 +281,7 @@ namespace Model914.Diagnostics.Models
             {
                 ushort convTimeout;
                 if (SerialTimeout > 17642.022)     //Limit of allowable timeout
-                    convTimeout = (ushort)(65535);
+                    convTimeout = 65535;
                 else
                     convTimeout = (ushort)(SerialTimeout / FPGA_SERIAL_TIMEOUT_MINIMUM);
                 success &= MyCommController.I2CBlockWrite(fpgaAddress, 2, offsetAddressSerTimeoutLSB, BitConverter.GetBytes(convTimeout));

@@ -665,28 +665,28 @@ namespace Model914.Diagnostics.Models
                 {
                     writeData = (byte)(0x12 | frequ);
                     MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
-                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)0x00 | 1);
+                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
                     MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else if (VideoGenPattern.Name == "100% Color Bars")
                 {
                     writeData = (byte)(0x20 | frequ);
                     MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
-                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)0x00 | 1);
+                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
                     MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else if (VideoGenPattern.Name == "Black Screen")
                 {
                     writeData = (byte)(0x18 | frequ);
                     MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
-                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)0x00 | 1);
+                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
                     MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else if (VideoGenPattern.Name == "Format Color Bars")
                 {
                     writeData = (byte)(0x24 | frequ);
                     MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
-                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)0x00 | 1);
+                    writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
                     MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else
