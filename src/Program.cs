@@ -1,5 +1,4 @@
 using System;
-using Model914.Diagnostics.Models;
 
 namespace Model914.Diagnostics
 {

@@ -576,13 +576,13 @@ namespace Model914.Diagnostics.Models
             Boolean match = false;
             while ((DateTime.Now < doutTime) && (match == false))
             {
-                int regyr = isCon ? 12 : 13;
-                success &= MyCommController.I2CWrite(0x40,1, regyr,newByte);
+                int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                success &= MyCommController.I2CWrite(0x40,1, ADV_ENET_SETTINGS_BYTE,newByte);
                 
                 byte tries=0;
                 while (!success && tries < 3)
                 {
-                    success = MyCommController.I2CWrite(0x40, 1,regyr,newByte);
+                    success = MyCommController.I2CWrite(0x40, 1,ADV_ENET_SETTINGS_BYTE,newByte);
                     tries++;
                 }
                 if (success)
@@ -668,12 +668,12 @@ namespace Model914.Diagnostics.Models
             Boolean match = false;
             while ((DateTime.Now < doutTime) && (match == false))
             {
-                int eyr = isCon ? 8 : 9;
+                int ENET_SETTINGS_BYTE = isCon ? 8 : 9;
 
                 byte tries = 0;
                 while (!success && tries < 3)
                 {
-                    success = MyCommController.I2CWrite(0x40, 1, eyr, phyCtlByte);
+                    success = MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, phyCtlByte);
                     tries++;
                 }
 
@@ -726,34 +726,33 @@ namespace Model914.Diagnostics.Models
                                 phyCtlByte = isCon ? FPGA.ConsoleEthernetSettings : FPGA.RemoteEthernetSettings;
                             }
 
-                           int eyr;
-                           eyr = isCon ? 8 : 9;
+                           int ENET_SETTINGS_BYTE = isCon ? 8 : 9;
 
                            switch (int.Parse((string)p))
                            {
                                case 0:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x01));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x01));
                                    break;
                                case 1:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x02));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x02));
                                    break;
                                case 2:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x04));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x04));
                                    break;
                                case 3:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x08));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x08));
                                    break;
                                case 4:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x10));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x10));
                                    break;
                                case 5:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x20));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x20));
                                    break;
                                case 6:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x40));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x40));
                                    break;
                                case 7:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte | 0x80));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte | 0x80));
                                    break;
                            }
                        }));
@@ -781,35 +780,34 @@ namespace Model914.Diagnostics.Models
                                 phyCtlByte = isCon ? FPGA.ConsoleEthernetSettings : FPGA.RemoteEthernetSettings;
                             }
 
-                           int eyr;
-                           eyr = isCon ? 8 : 9;
+                           int ENET_SETTINGS_BYTE = isCon ? 8 : 9;
                             
 
                            switch (int.Parse((string)p))
                            {
                                case 0:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xFE));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xFE));
                                    break;
                                case 1:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xFD));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xFD));
                                    break;
                                case 2:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xFB));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xFB));
                                    break;
                                case 3:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xF7));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xF7));
                                    break;
                                case 4:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xEF));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xEF));
                                    break;
                                case 5:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xDF));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xDF));
                                    break;
                                case 6:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0xBF));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0xBF));
                                    break;
                                case 7:
-                                   MyCommController.I2CWrite(0x40, 1, eyr, (byte)(phyCtlByte & 0x7F));
+                                   MyCommController.I2CWrite(0x40, 1, ENET_SETTINGS_BYTE, (byte)(phyCtlByte & 0x7F));
                                    break;
                            }
                        }));
@@ -1531,14 +1529,14 @@ namespace Model914.Diagnostics.Models
         {
             var devAddress = 0x43;
             var subAddress = IsFarCard ? 0x81 : 0x01;
-            MyCommController.I2CWrite(devAddress, 1, subAddress, (byte)1);
+            MyCommController.I2CWrite(devAddress, 1, subAddress, 1);
         }
 
         private void ReleaseControl(bool isFarCard)
         {
             var devAddress = 0x43;
             var subAddress = IsFarCard ? 0x81 : 0x01;
-            MyCommController.I2CWrite(devAddress, 1, subAddress, (byte)0);
+            MyCommController.I2CWrite(devAddress, 1, subAddress, 0);
         }
 
         private IExpansionCard CreateExpansionCard(Slots slot, bool isFarCard)
@@ -1555,15 +1553,15 @@ namespace Model914.Diagnostics.Models
             {
                 switch (fromDevice[1])
                 {
-                    case (byte)0x16:
+                    case 0x16:
                         {
                         return new EXExpansion(MyCommController, isFarCard, slot);
                     }
-                    case (byte)0x17:
+                    case 0x17:
                         {
                         return new VDXExpansion(MyCommController, isFarCard, slot);
                     }
-                    case (byte)0x18:
+                    case 0x18:
                         {
                         return new DXExpansion(MyCommController, isFarCard, slot);
                     }
