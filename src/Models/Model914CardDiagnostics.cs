@@ -576,7 +576,7 @@ namespace Model914.Diagnostics.Models
             Boolean match = false;
             while ((DateTime.Now < doutTime) && (match == false))
             {
-                int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                 success &= MyCommController.I2CWrite(0x40,1, ADV_ENET_SETTINGS_BYTE,newByte);
                 
                 byte tries=0;
@@ -822,7 +822,7 @@ namespace Model914.Diagnostics.Models
                        (_setLEDHeaderPinInputCommand = new RelayCommand<Object>((p) =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int LED_HEADER_DIR_BYTE = isCon ? 10 : 11;
+                           int LED_HEADER_DIR_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_LED_HEADER_DIR : Eeprom.EEPROM6_REG_REM_LED_HEADER_DIR;
                            int pinNumber = int.Parse((string)p);
                            byte devData;
 
@@ -851,7 +851,7 @@ namespace Model914.Diagnostics.Models
                        (_setLEDHeaderPinOutputCommand = new RelayCommand<Object>((p) =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int LED_HEADER_DIR_BYTE = isCon ? 10 : 11;
+                           int LED_HEADER_DIR_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_LED_HEADER_DIR : Eeprom.EEPROM6_REG_REM_LED_HEADER_DIR;
                            int pinNumber = int.Parse((string)p);
                            byte devData;
 
@@ -880,7 +880,7 @@ namespace Model914.Diagnostics.Models
                        (_turnOnLinkFaultPassThroughCommand = new RelayCommand(() =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                           int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                            byte fromDevice;
                            byte toDevice;
 
@@ -911,7 +911,7 @@ namespace Model914.Diagnostics.Models
                        (_turnOffLinkFaultPassThroughCommand = new RelayCommand(() =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                           int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                            byte fromDevice;
                            byte toDevice;
 
@@ -942,7 +942,7 @@ namespace Model914.Diagnostics.Models
                        (_turnOnSpeedSyncCommand = new RelayCommand(() =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                           int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                            byte fromDevice;
                            byte toDevice;
 
@@ -974,7 +974,7 @@ namespace Model914.Diagnostics.Models
                        (_turnOffSpeedSyncCommand = new RelayCommand(() =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                           int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                            byte fromDevice;
                            byte toDevice;
 
@@ -1006,7 +1006,7 @@ namespace Model914.Diagnostics.Models
                        (_turnOnTradeHDforGbE = new RelayCommand(() =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                           int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                            byte fromDevice;
                            byte toDevice;
 
@@ -1037,7 +1037,7 @@ namespace Model914.Diagnostics.Models
                        (_turnOffTradeHDforGbE = new RelayCommand(() =>
                        {
                            bool isCon = FPGA.IsConsole;
-                           int ADV_ENET_SETTINGS_BYTE = isCon ? 12 : 13;
+                           int ADV_ENET_SETTINGS_BYTE = isCon ? Eeprom.EEPROM6_REG_CON_ADV_ENET_SETTINGS : Eeprom.EEPROM6_REG_REM_ADV_ENET_SETTINGS;
                            byte fromDevice;
                            byte toDevice;
 
