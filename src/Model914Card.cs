@@ -609,7 +609,7 @@ namespace Model914.Diagnostics
             set
             {
                 _ch1TOInputs = value;
-                OnPropertyChanged("Ch1ToInputs");
+                OnPropertyChanged("Ch1TOInputs");
             }
         }
 
@@ -619,7 +619,7 @@ namespace Model914.Diagnostics
             set
             {
                 _ch2TOInputs = value;
-                OnPropertyChanged("Ch2ToInputs");
+                OnPropertyChanged("Ch2TOInputs");
             }
         }
 
@@ -629,7 +629,7 @@ namespace Model914.Diagnostics
             set
             {
                 _ch3TOInputs = value;
-                OnPropertyChanged("Ch3ToInputs");
+                OnPropertyChanged("Ch3TOInputs");
             }
         }
 
@@ -964,6 +964,10 @@ namespace Model914.Diagnostics
             }
             catch (Exception)
             {
+                FilePath = "";
+                NewFile = false;
+                ValidFile = false;
+                MessageBox.Show("Log File Not Selected\rPlease Select a Valid Log File");
             }
         }
 
@@ -1435,6 +1439,8 @@ namespace Model914.Diagnostics
                     }
                     catch (Exception)
                     {
+                        IsDataLoggingEnabled = false;
+                        MessageBox.Show("Log File Not Written\rPlease Select a Valid Log File");
                         return;                        
                     }
 
@@ -1444,6 +1450,8 @@ namespace Model914.Diagnostics
             }
             catch (Exception)
             {
+                IsDataLoggingEnabled = false;
+                MessageBox.Show("Log File Not Written\rPlease Select a Valid Log File");
             }
             
         }
@@ -1795,7 +1803,7 @@ namespace Model914.Diagnostics
             int charPointer = 0;
             for (int i = 0; i < temp.Length && charPointer < lineWidth; i++)
             {
-                if (temp[i] == '\\')
+                if (temp[i] == '\\' && i + 1 < temp.Length)
                 {
                     myChar[charPointer] = GetSpecialChar(temp[i + 1]);
                     i++;
@@ -1831,7 +1839,7 @@ namespace Model914.Diagnostics
             int charPointer = 0;
             for (int i = 0; i < temp.Length && charPointer < lineWidth; i++)
             {
-                if (temp[i] == '\\')
+                if (temp[i] == '\\' && i + 1 < temp.Length)
                 {
                     myChar[charPointer] = GetSpecialChar(temp[i + 1]);
                     i++;

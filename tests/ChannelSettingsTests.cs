@@ -94,9 +94,17 @@ namespace Model914.Diagnostics.Tests
                 Assert.Equal(new byte[] { 0xA1, 0x13 }, CardStandIn.Read(comms, 0x40, 2, 2));
                 Assert.Equal(new byte[] { 0xA0, 0x01 }, CardStandIn.Read(comms, 0x40, 10, 2));
 
+                // With no format chosen nothing can be saved or enabled, and the user is told.
+                gen.VideoGenFormat = null;
+                Assert.Contains("Error: Command Error!", CardStandIn.ConsoleOutput(() => gen.SaveAsDefaultCommand.Execute(null)));
+                Assert.Contains("Error: Command Error!", CardStandIn.ConsoleOutput(() => card.NearCardDiagnostics.EnableVideoGenerationCh1(false)));
+
                 // The modes offered are the ones the card has enabled.
                 CardStandIn.Load(comms, 0x42, 9, new byte[] { 0x04 });         // channel 1: output, HD only
+                var changed = new System.Collections.Generic.List<string>();
+                gen.PropertyChanged += (sender, e) => changed.Add(e.PropertyName);
                 Assert.True(gen.UpdateGenerator("A0", DBBool.DBTrue, "01"));
+                Assert.Contains("isSdEnabled", changed);
                 Assert.Equal(new[] { "HD-SDI" }, gen.MyGenModes.Select(m => m.Name));
                 comms.SerialPort.Close();
             }

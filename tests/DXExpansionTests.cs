@@ -34,6 +34,7 @@ namespace Model914.Diagnostics.Tests
 
                 // Console serial channel 1: programmable RS485, terminated, pinout B, 100 ms timeout.
                 var ch1 = fpga.Ch1SerialControl;
+                Assert.IsAssignableFrom<System.ComponentModel.INotifyPropertyChanged>(ch1); // views see its changes
                 ch1.Protocol = DXSerialProtocolSelections.RS485_p;
                 ch1.Termination = SerialTermStatus.Enabled;
                 ch1.Pinout = Pinout485.OPT_B;
@@ -41,6 +42,7 @@ namespace Model914.Diagnostics.Tests
                 Assert.True(ch1.UpdateSerialParams());
                 Assert.Equal(new byte[] { 0x6F, 0x76, 0x01, 0x02 }, CardStandIn.Read(comms, 0x46, 0xC8, 4));
                 Assert.Equal(new byte[] { 0x6F, 0x76, 0x01, 0x02 }, CardStandIn.Read(comms, 0x46, 0x10, 4));
+                Assert.Equal(new byte[2], CardStandIn.Read(comms, 0x46, 0xC6, 2)); // write buffer disabled again
 
                 fpga.ConfigCardMode = CardMode.Remote;
                 fpga.SetConfigurationCommand.Execute(null);

@@ -33,6 +33,19 @@ namespace Model914.Diagnostics.Tests
         }
 
         [Fact]
+        public void LevelB3GIsA297GbsModeThatNeedsThe3GEnable()
+        {
+            var page = Fpga0PageWithChannel1(0x08, 0x00); // locked
+            page[2] = 0xB1;                               // FPGA revision B1 reports level B
+            page[18] = 0x20;                              // input channel 1: level B 3G
+            var status1 = new VideoChStatus(page, 1);
+
+            Assert.Equal(VideoModes.SDI3G_B, status1.RxMode);
+            Assert.Equal(VideoFrequencies._2_97Gbs, status1.RxM);
+            Assert.False(status1.AllOk);                  // register 9 leaves 3G disabled
+        }
+
+        [Fact]
         public void UnknownFormatCodeGivesUnknown()
         {
             var status1 = new VideoChStatus(Fpga0PageWithChannel1(0x40, 0x00), 1);
@@ -63,10 +76,14 @@ namespace Model914.Diagnostics.Tests
             a2[86] = 0x01;
             a2[72] = 0x41; // externally calibrated Rx power: poly0 = 10.0f (IEEE, MSB first), x 0.1 uW = 1 uW
             a2[73] = 0x20;
+            a2[4] = a2[6] = 0xE8;  // high and low temperature warnings equal to the temperature
+            a2[5] = a2[7] = 0x80;
             sfp["A2"] = a2;
 
             Assert.Equal(-46.0, sfp.Temperature.Measured, 3);
             Assert.Equal(-30.0, sfp.RxPwr.Measured, 3);
+            Assert.True(sfp.Temperature.InRange);
+            Assert.False(sfp.Temperature.WarningActive);
 
             var a0 = new byte[256];
             a0[92] = 0x20; // internally calibrated: temperature taken as is, no slope or offset

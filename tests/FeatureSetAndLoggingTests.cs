@@ -39,6 +39,7 @@ namespace Model914.Diagnostics.Tests
             var workingDirectory = Directory.GetCurrentDirectory();
             var directory = Directory.CreateTempSubdirectory("model914-log-").FullName;
             string path;
+            string[] lines;
             using (var standIn = new CardStandIn())
             {
                 var card = new Model914Card(standIn.PortName);
@@ -67,9 +68,28 @@ namespace Model914.Diagnostics.Tests
 
                 card.IsDataLoggingEnabled = true;
                 Assert.True(CardStandIn.Refresh(card, 2));
+                lines = File.ReadAllLines(path);
+
+                // A log file that can't be written stops the logging, and the user is told.
+                File.Delete(path);
+                Directory.CreateDirectory(path);
+                Assert.Contains("Log File Not Written", CardStandIn.ConsoleOutput(() => CardStandIn.Refresh(card)));
+                Assert.False(card.IsDataLoggingEnabled);
+
+                // A file that can't be created leaves no file selected, and the user is told.
+                Directory.SetCurrentDirectory(path);
+                Directory.Delete(path);
+                try
+                {
+                    Assert.Contains("Log File Not Selected", CardStandIn.ConsoleOutput(card.SelectLogFile));
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(workingDirectory);
+                }
+                Assert.False(card.ValidFile);
             }
 
-            var lines = File.ReadAllLines(path);
             Directory.Delete(directory, true);
             Assert.Equal("Near Card Info:,NEAR-SERIAL-0001,ASSEMBLY-NEAR-01," + new string('\0', 16) + "," + new string('\0', 16), lines[3]);
             Assert.StartsWith("Far Card Info:,FAR-SERIAL-00002,", lines[4]);

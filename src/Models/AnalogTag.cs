@@ -55,7 +55,7 @@ namespace Model914.Diagnostics.Models
         [DisplayName("Warning Active")]
         public bool WarningActive
         {
-            get { return Measured >= HighWarning || Measured <= LowWarning; }
+            get { return Measured > HighWarning || Measured < LowWarning; }
         }
 
         public override string ToString()

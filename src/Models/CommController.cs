@@ -418,8 +418,7 @@ namespace Model914.Diagnostics.Models
                         if (_serialPort.BytesToRead >= expectedBytes - 2)
                         {
 
-                            int _bytesRead = _serialPort.BytesToRead;
-                            _serialPort.Read(rxbuffer, 0, _serialPort.BytesToRead);
+                            int _bytesRead = _serialPort.Read(rxbuffer, 0, _serialPort.BytesToRead);
                             _serialPort.DiscardInBuffer();
 
                             if (CommandParser(rxbuffer, "COMMAND SUCCESSFUL", _bytesRead, startloc))
@@ -454,8 +453,7 @@ namespace Model914.Diagnostics.Models
                         
                         if (_serialPort.BytesToRead >= expectedBytes)
                         {
-                            int _bytesRead = _serialPort.BytesToRead;
-                            _serialPort.Read(rxbuffer, 0, _serialPort.BytesToRead);
+                            int _bytesRead = _serialPort.Read(rxbuffer, 0, _serialPort.BytesToRead);
                             _serialPort.DiscardInBuffer();
                             if (CommandParser(rxbuffer, "COMMAND SUCCESSFUL", _bytesRead, startloc))
                             {

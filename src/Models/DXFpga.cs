@@ -1660,7 +1660,7 @@ namespace Model914.Diagnostics.Models
             while (DateTime.Now < timeout && goodDesiredConfig == false)
             {
                 //set register
-                success &= MyCommController.I2CBlockWrite(i2C, 0x02, fpgaActiveMode, cardConfigToSet);
+                success = MyCommController.I2CBlockWrite(i2C, 0x02, fpgaActiveMode, cardConfigToSet);
                 if (success)
                 {
                     MyCommController.Delay(3 * 1000);
@@ -1716,7 +1716,7 @@ namespace Model914.Diagnostics.Models
 
 				while (DateTime.Now < timeout && correctConfig == false)
 				{
-					success &= MyCommController.I2CWrite(i2C, 0x01, regToWrite, lockDXLEDOutputPanelMode);
+					success = MyCommController.I2CWrite(i2C, 0x01, regToWrite, lockDXLEDOutputPanelMode);
 					success &= MyCommController.I2CWrite(i2C, 0x01, writeMode, ClearTheCFG);
 
 					//Delay 3 seconds

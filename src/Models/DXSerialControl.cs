@@ -4,7 +4,7 @@ using Model914.Diagnostics.Utilities;
 
 namespace Model914.Diagnostics.Models
 {
-    public class DXSerialControl 
+    public class DXSerialControl : System.ComponentModel.INotifyPropertyChanged
     {
         #region File-local data ( default to near (console) card values )
         private enum CFG_REGS
@@ -397,7 +397,7 @@ namespace Model914.Diagnostics.Models
             while ((DateTime.Now < endTime) && (readBackOk == false))
             {
                 // Write configuration
-                success &= MyCommController.I2CBlockWrite((int)Slot, 4, SERIAL_CFG_ADDRS[farByte, Channel - 1, (int)CFG_REGS.CFG], serialParams);
+                success = MyCommController.I2CBlockWrite((int)Slot, 4, SERIAL_CFG_ADDRS[farByte, Channel - 1, (int)CFG_REGS.CFG], serialParams);
                 if (success)
                 {
                     byte[] disableWriteBufferBlkWr= new byte[2];
@@ -408,7 +408,7 @@ namespace Model914.Diagnostics.Models
                     // Ensure that Write Buffer Address gets set
                     for (int nTimes = 0; nTimes < 3 && success == false; nTimes++)
                     {
-                        success &= MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
+                        success = MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
                     }
                     if (success)
                     {
@@ -431,7 +431,7 @@ namespace Model914.Diagnostics.Models
                         // Ensure that Write Buffer Address gets set
                         for (int nTimes = 0; nTimes < 3 && success == false; nTimes++)
                         {
-                            success &= MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
+                            success = MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
                         }
                         if (success)
                         {
@@ -439,9 +439,11 @@ namespace Model914.Diagnostics.Models
                                 int i = 0;
                                 MyCommController.I2CRead((int)(IsFarCard ? Slots.S2 + (int)Slot : Slot), 0, 255, out responses);  // Read Registers Again
                                 // Disable Write Buffer
+                                Array.Clear(disableWriteBufferBlkWr);
+                                success = MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
                                 for (int nTimes = 0; nTimes < 3 && success == false; nTimes++)
                                 {
-                                    success &= MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
+                                    success = MyCommController.I2CBlockWrite((int)Slot, 2, CHAN_WRITE_ADDR[0], disableWriteBufferBlkWr);
                                 }
                                 if (success && responses != null)
                                 {

@@ -2607,7 +2607,7 @@ namespace Model914.Diagnostics.Models
 		/// <summary>
 		/// Resets the packet counters for this channel.
 		/// </summary>
-		public void ResetPacketCounters()
+		public bool ResetPacketCounters()
 		{
 			bool final = true;
 
@@ -2619,9 +2619,10 @@ namespace Model914.Diagnostics.Models
 			MyCommController.Delay(1000);
 			final &= MyCommController.I2CWrite(card, 1, reg, 0x000001);
 			MyCommController.Delay(10000);
-			MyCommController.I2CWrite(card, 1, reg, 0x000000);
+			final &= MyCommController.I2CWrite(card, 1, reg, 0x000000);
 			
 			this.FreeCursor();
+			return final;
 		}
 
 		public byte Get_PHY_Advertisement(EXCuPort port)
@@ -3246,7 +3247,8 @@ namespace Model914.Diagnostics.Models
 				{
 					this._resetPacketCountersCommand = new RelayCommand(() =>
 					{
-						this.ResetPacketCounters();
+						if (!this.ResetPacketCounters())
+							MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 					});
 				}
 

@@ -1119,7 +1119,7 @@ namespace Model914.Diagnostics.Models
             return myData;
         }
 
-        public void ResetPacketCounters(bool isFarCard)
+        public bool ResetPacketCounters(bool isFarCard)
         {
             bool myWrite = true;
 
@@ -1130,7 +1130,8 @@ namespace Model914.Diagnostics.Models
             MyCommController.Delay(100);
             myWrite &= MyCommController.I2CWrite(index, 0x01, reg, 0x01);
             MyCommController.Delay(100);
-            MyCommController.I2CWrite(index, 0x01, reg, 0x00);
+            myWrite &= MyCommController.I2CWrite(index, 0x01, reg, 0x00);
+            return myWrite;
         }
 
         public void ResetFOSErrorCounter()

@@ -421,7 +421,8 @@ namespace Model914.Diagnostics.Models
                         () =>
                         {
 
-                            FPGA.ResetPacketCounters(IsFarCard);
+                            if (!FPGA.ResetPacketCounters(IsFarCard))
+                                MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
 
                         });
                 }
@@ -600,7 +601,7 @@ namespace Model914.Diagnostics.Models
                     }
                     while (tries < 3 && !success)
                     {
-                        success = MyCommController.I2CRead(0x42, 0, 256, out fromDevice);
+                        success = MyCommController.I2CRead(isCon ? 0x40 : 0x42, 0, 256, out fromDevice);
                         tries++;
                     }
                     if (success && fromDevice != null)
@@ -1366,7 +1367,7 @@ namespace Model914.Diagnostics.Models
             }
             catch (Exception)
             {
-
+                MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -1389,7 +1390,7 @@ namespace Model914.Diagnostics.Models
             }
             catch (Exception)
             {
-
+                MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -1412,7 +1413,7 @@ namespace Model914.Diagnostics.Models
             }
             catch (Exception)
             {
-
+                MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

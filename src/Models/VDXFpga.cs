@@ -1434,7 +1434,7 @@ namespace Model914.Diagnostics.Models
         // This is what actually clears the register to reset the numbers
         // Clear bit 0, sleep > 1.024ms, set bit 0, Sleep while updated
         // See DNE3050 datasheet pg 44
-        public void ResetPacketCounters()
+        public bool ResetPacketCounters()
         {
             bool success = true;
             SetCursorToWait();
@@ -1444,8 +1444,9 @@ namespace Model914.Diagnostics.Models
             MyCommController.Delay(1000);
             success &= MyCommController.I2CWrite(fpgaAddr, 1, eepromOfs, 0x01);
             MyCommController.Delay(10000);
-            MyCommController.I2CWrite(fpgaAddr, 1, eepromOfs, 0x00);
+            success &= MyCommController.I2CWrite(fpgaAddr, 1, eepromOfs, 0x00);
             FreeCursor();
+            return success;
         }
 
         // Locks DX0200
@@ -1550,7 +1551,7 @@ namespace Model914.Diagnostics.Models
                 if (_resetPacketCountersCommand == null)
                 {
                     _resetPacketCountersCommand = new RelayCommand(
-                        () => { ResetPacketCounters();});
+                        () => { if (!ResetPacketCounters()) MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error); });
                 }
             return _resetPacketCountersCommand;
             }

@@ -382,14 +382,13 @@ namespace Model914.Diagnostics.Models
             bool ready = false;
             while (System.DateTime.Now < waitToAspectRatio && !ready)
             {
-                MyCommController.I2CRead(stat2Slot, 0, 0xFF, out pcbaRev);
-                if (pcbaRev[serialIsLegacy] == configWriteData)
+                if (MyCommController.I2CRead(stat2Slot, 0, 0xFF, out pcbaRev) && pcbaRev[serialIsLegacy] == configWriteData)
                 {
                     ready = true;
                 }
             }
             FreeCursor();
-            return writeSuccess;
+            return writeSuccess && ready;
         }
         #region Cursor Management
 

@@ -225,7 +225,7 @@ namespace Model914.Diagnostics.Models
                 {
                     return false;
                 }
-                if (this.RxMode == VideoModes.SDI3G && !this.Is3GEnabled)
+                if ((this.RxMode == VideoModes.SDI3G || this.RxMode == VideoModes.SDI3G_B) && !this.Is3GEnabled)
                 {
                     return false;
                 }
@@ -269,6 +269,7 @@ namespace Model914.Diagnostics.Models
                 case VideoModes.SDSDI:
                     return VideoFrequencies._270Mbs;
                 case VideoModes.SDI3G:
+                case VideoModes.SDI3G_B:
                     return val.BitIsSet(7) ? VideoFrequencies._2_97oddGbs : VideoFrequencies._2_97Gbs;
                 default: return VideoFrequencies.Unknown;
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using MvvmFoundation.Wpf;
 using System.ComponentModel;
+using System.Windows;
 using Model914.Diagnostics.Utilities;
 
 namespace Model914.Diagnostics.Models
@@ -245,19 +246,19 @@ namespace Model914.Diagnostics.Models
         public bool isSdEnabled
         {
             get { return _isSdEnabled; }
-            set { _isSdEnabled = value; OnPropertyChanged("IsSdEnabled"); }
+            set { _isSdEnabled = value; OnPropertyChanged("isSdEnabled"); }
         }
 
         public bool isHdEnabled
         {
             get { return _isHdEnabled; }
-            set { _isHdEnabled = value; OnPropertyChanged("IsHdEnabled"); }
+            set { _isHdEnabled = value; OnPropertyChanged("isHdEnabled"); }
         }
 
         public bool is3GEnabled
         {
             get { return _is3GEnabled; }
-            set { _is3GEnabled = value; OnPropertyChanged("Is3GEnabled"); }
+            set { _is3GEnabled = value; OnPropertyChanged("is3GEnabled"); }
         }
 
         public bool NotAllDisabled
@@ -605,7 +606,8 @@ namespace Model914.Diagnostics.Models
                 byte mode = Convert.ToByte(VideoGenMode.Val);
                 byte patt = (byte)(Convert.ToByte(VideoGenPattern.Val) & 3);
                 byte writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)(patt << 1) | 1);
-                if (ReadByte(statusPointer1, out writeData))
+                resFin = ReadByte(statusPointer1, out writeData);
+                if (resFin)
                 {
                     writeData |= 1;
                     resFin &= MyCommController.I2CWrite(add, 0x01, (byte)GetStartAddr(), writeData);
@@ -634,7 +636,8 @@ namespace Model914.Diagnostics.Models
             try
             {
                 byte tempByte;
-                if (ReadByte(statusPointer1, out tempByte))
+                resFin = ReadByte(statusPointer1, out tempByte);
+                if (resFin)
                 {
                     tempByte &= 0xFE;
                     resFin &= MyCommController.I2CWrite(add, 0x01, (byte)GetStartAddr(), tempByte);
@@ -647,10 +650,11 @@ namespace Model914.Diagnostics.Models
             }
         }
 
-        public void SaveDefault()
+        public bool SaveDefault()
         {
             int add = 0x40;
             int pointer = Channel * 2;
+            bool resFin = true;
             try
             {
                 //Get values from GUI
@@ -664,50 +668,52 @@ namespace Model914.Diagnostics.Models
                 if (VideoGenPattern.Name == "Focal Logo")
                 {
                     writeData = (byte)(0x12 | frequ);
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
                     writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
-                    MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
+                    resFin &= MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else if (VideoGenPattern.Name == "100% Color Bars")
                 {
                     writeData = (byte)(0x20 | frequ);
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
                     writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
-                    MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
+                    resFin &= MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else if (VideoGenPattern.Name == "Black Screen")
                 {
                     writeData = (byte)(0x18 | frequ);
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
                     writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
-                    MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
+                    resFin &= MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else if (VideoGenPattern.Name == "Format Color Bars")
                 {
                     writeData = (byte)(0x24 | frequ);
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
                     writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | 0x00 | 1);
-                    MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
+                    resFin &= MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
                 else
                 {
                     writeData = (byte)(0x00 | frequ);
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 1), writeData);
                     writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)(patt << 1) | 1);
-                    MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
+                    resFin &= MyCommController.I2CWrite(add, 0x01, (byte)(pointer), writeData);
                 }
 
                 if (Convert.ToInt16(FPGAFWRev, 16) >= 160)
                 {
                     byte[] newFreqForm = GenerateSecFormat(Convert.ToByte(VideoGenFrequency.Val), Convert.ToByte(VideoGenFormat.Val), Convert.ToByte(VideoGenMode.Val));
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 8), newFreqForm[0]);
-                    MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 9), newFreqForm[1]);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 8), newFreqForm[0]);
+                    resFin &= MyCommController.I2CWrite(0x40, 0x01, (byte)(pointer + 9), newFreqForm[1]);
                    
                 }
             }
             catch (Exception)
             {
+                return false;
             }
+            return resFin;
         }
 
         public void RefreshGeneratorStatus()
@@ -1186,7 +1192,8 @@ namespace Model914.Diagnostics.Models
                     _saveAsDefaultCommand = new RelayCommand(
                         () =>
                         {
-                            SaveDefault();
+                            if (!SaveDefault())
+                                MessageBox.Show("Command Error!", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                         });
                 }
 
