@@ -606,7 +606,7 @@ namespace Model914.Diagnostics.Models
                 byte mode = Convert.ToByte(VideoGenMode.Val);
                 byte patt = (byte)(Convert.ToByte(VideoGenPattern.Val) & 3);
                 byte writeData = (byte)((byte)(mode << 6) | (byte)(form << 3) | (byte)(patt << 1) | 1);
-                resFin = ReadByte(statusPointer1, out writeData);
+                resFin &= ReadByte(statusPointer1, out writeData);
                 if (resFin)
                 {
                     writeData |= 1;
@@ -636,7 +636,7 @@ namespace Model914.Diagnostics.Models
             try
             {
                 byte tempByte;
-                resFin = ReadByte(statusPointer1, out tempByte);
+                resFin &= ReadByte(statusPointer1, out tempByte);
                 if (resFin)
                 {
                     tempByte &= 0xFE;
